@@ -1,0 +1,1060 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Threading;
+using Torlatix.Dalladex.Vantage.Connector;
+
+internal partial class Module1
+{
+    [FixedAddressValueType]
+    internal static a.NativeCriticalSection ExitLockPrimary;
+    [FixedAddressValueType]
+    internal static a.NativeCriticalSection ExitLockSecondary;
+    [FixedAddressValueType]
+    internal static a.NativeCriticalSection ExitLockTertiary;
+    [FixedAddressValueType]
+    internal static a.NativeCriticalSection ExitLockQuaternary;
+    [FixedAddressValueType]
+    internal static a.NativeCriticalSection ExitLockQuinary;
+    [FixedAddressValueType]
+    internal static int UnloadOnceFlag;
+    [FixedAddressValueType]
+    internal static b.Progress StartupProgress;
+    [FixedAddressValueType]
+    internal static b.Progress ExitProgress;
+    [FixedAddressValueType]
+    internal static int UnloadRegistered;
+    [FixedAddressValueType]
+    internal static bool InitializedFlag;
+    [FixedAddressValueType]
+    internal static b.Progress ManagedProgress;
+    [FixedAddressValueType]
+    internal static b.Progress ThreadProgress;
+    [FixedAddressValueType]
+    internal static unsafe delegate*<void>* __onexitend_app_domain;
+    [FixedAddressValueType]
+    internal static unsafe void* ManagedHandle;
+    [FixedAddressValueType]
+    internal static int ActivationCount;
+    [FixedAddressValueType]
+    internal static ulong __exit_list_size_app_domain;
+    [FixedAddressValueType]
+    internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+
+    [DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
+    [SecurityCritical]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* DecodePointer(void* _Ptr);
+
+    [DllImport("KERNEL32.dll", EntryPoint = "EncodePointer")]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [SecurityCritical]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* EncodePointer(void* _Ptr);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void _invalid_parameter_noinfo_noreturn();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe SRC.RecordInfo* AssignRecordMetadata(SRC.RecordInfo* p0, SRC.RecordInfo* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void delete(void* p0, ulong p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* @new(ulong p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void FreeSizedMemory(void* p0, ulong p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void __std_exception_destroy(__std_exception_data* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void DestroyDataRecord(SRC.Record* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* AllocateBlock(ulong p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static extern unsafe bool TagNameEquals(SRC.MiniXmlParser.TagInfo* p0, SRC.MiniXmlParser.TagInfo* p1, char* p2, char* p3, char* p4);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern int iswspace(ushort p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe SRC.RecordList* AppendTag(SRC.RecordList* p0, SRC.MiniXmlParser.TagInfo* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe SRC.RecordList* BuildRecordList(SRC.RecordInfo* p0, SRC.RecordList* p1, [MarshalAs(UnmanagedType.U1)] bool p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe char* _itow(int p0, char* p1, int p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe ulong GetRecordPayloadSize(SRC.RecordInfo* p0, SRC.RecordData* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe char* _i64tow(long p0, char* p1, int p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe SRC.RecordData* GetRecordPayload(SRC.Record* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe SRC.RecordStream* ReadRecordMetadata(SRC.RecordInfo* p0, SRC.RecordStream* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern int toupper(int p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static extern unsafe bool TagMatches(SRC.MiniXmlParser.TagInfo* p0, SRC.MiniXmlParser.TagInfo* p1, char* p2, [MarshalAs(UnmanagedType.U1)] bool p3);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe SRC.RecordList* AppendNamedTag(SRC.RecordList* p0, SRC.MiniXmlParser.TagInfo* p1, char* p2, [MarshalAs(UnmanagedType.U1)] bool p3);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void SetRecordTag(SRC.RecordInfo* p0, SRC.MiniXmlParser.TagInfo* p1, char* p2, [MarshalAs(UnmanagedType.U1)] bool p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern int __CxxQueryExceptionSize();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int __CxxDetectRethrow(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern ulong GetTickCount64();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void InitRecordEngine(SRC.RecordInfo* p0, SRC.GenericEngineBase* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int _wtol(char* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern int _purecall();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* memmove(void* p0, void* p1, ulong p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void FreeNarrowString(sbyte* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void FreeMemory(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* GetConnectionBuffer(SRC.Dalladex.ConnectionBuffer* p0, uint p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void FreeNarrowBuffer(sbyte* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe SRC.FieldBase* CreateField(SRC.RecordInfo* p0, SRC.WStringNoCase* p1, SRC.E_FieldType p2, int p3, int p4, SRC.RecordList* p5, SRC.RecordList* p6, [MarshalAs(UnmanagedType.U1)] bool p7);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void** __current_exception_context();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void terminate();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void** __current_exception();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern unsafe void* _getFiberPtrId();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void _cexit();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void Sleep(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void abort();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    internal static extern void __security_init_cookie();
+
+    internal static unsafe void DestroyContainerA(std.Slot* self)
+    {
+        ol((std.ContainerHeadBo*)self, (std.ContainerHeadBp*)self);
+    }
+
+    internal static unsafe void DestroyContainerBa(std.Header* self)
+    {
+        nw(self);
+    }
+
+    internal static unsafe void DestroyContainerBb(std.Cursor* self)
+    {
+        nx(self);
+    }
+
+    internal static unsafe void DestroyContainerBe(std.Anchor* self)
+    {
+        ny(self);
+    }
+
+    internal static unsafe void ReleaseContainerBi(std.ContainerHeadBi* self)
+    {
+    }
+
+    internal static unsafe void FreeContainerBk(std.ContainerHeadBk* self)
+    {
+        // The first 8 bytes hold the pointer; when it is zero nothing was allocated and ny is
+        // skipped.
+        ulong pointer = (ulong)*(long*)self;
+        if (pointer != 0ul)
+        {
+            ny(pointer);
+        }
+    }
+
+    internal static unsafe void ReleaseTypeInfo(std.bj._Bxty* self)
+    {
+    }
+
+    internal static unsafe SRC.MiniXmlParser.TagInfo.Attribute* AllocateAttributes(std.ContainerHeadBq* self, ulong count)
+    {
+        // 576460752303423487 is the largest count whose size at 32 bytes per attribute still fits
+        // in 64 bits; above it nd is called instead of letting the multiplication wrap.
+        if (count > 576460752303423487ul)
+        {
+            nd();
+        }
+        // For example, 4 attributes need 128 bytes and go through @new; 128 attributes need 4096
+        // bytes and go through ou.
+        ulong size = count * 32ul;
+        void* block;
+        // Requests of 4096 bytes or more go to ou and smaller ones to @new; the matching release
+        // has to use the same split. A count of zero returns null without allocating.
+        if (size >= 4096ul)
+        {
+            block = ou(size);
+        }
+        else if (size != 0ul)
+        {
+            block = @new(size);
+        }
+        else
+        {
+            block = null;
+        }
+        return (SRC.MiniXmlParser.TagInfo.Attribute*)block;
+    }
+
+    internal static unsafe ulong GetContainerBfMaxSize(std.FixedBlock* self)
+    {
+        return 9223372036854775806ul;
+    }
+
+    internal static unsafe ulong GetContainerAnMaxSize(std.WideBlock* self)
+    {
+        return 9223372036854775806ul;
+    }
+
+    internal static unsafe char* AllocateChars(std.ContainerHeadBr* self, ulong count)
+    {
+        // Each char is 2 bytes, so counts above 2^63 - 1 would overflow the size; such counts go
+        // to nd.
+        if (count > 9223372036854775807ul)
+        {
+            nd();
+        }
+        ulong size = count * 2ul;
+        void* block;
+        if (size >= 4096ul)
+        {
+            block = ou(size);
+        }
+        else if (size != 0ul)
+        {
+            block = @new(size);
+        }
+        else
+        {
+            block = null;
+        }
+        return (char*)block;
+    }
+
+    internal static unsafe std.ContainerNodeBw* AllocateContainerBw(std.ContainerHeadBp* self, ulong count)
+    {
+        // 230584300921369395 times 80 bytes is the largest node count that fits in 64 bits.
+        if (count > 230584300921369395ul)
+        {
+            nd();
+        }
+        ulong size = count * 80ul;
+        void* block;
+        if (size >= 4096ul)
+        {
+            block = ou(size);
+        }
+        else if (size != 0ul)
+        {
+            block = @new(size);
+        }
+        else
+        {
+            block = null;
+        }
+        return (std.ContainerNodeBw*)block;
+    }
+
+    internal static unsafe void ReleaseContainerCf(std.ContainerHeadCf* self)
+    {
+    }
+
+    internal static unsafe void OnToolFinished(ClrToolInterface* self, [MarshalAs(UnmanagedType.U1)] bool hasErrors)
+    {
+    }
+
+    internal static unsafe void DestroyRecordStream(SRC.RecordStream* self)
+    {
+        pr(self);
+    }
+
+    internal static unsafe void ReleaseToolHandleDetails(msclr.interop.details.ToolHandleDetails* self)
+    {
+        FreeMemory(*(void**)self);
+    }
+
+    [SecuritySafeCritical]
+    internal static unsafe ITool GetTool(ToolGcHandle* self)
+    {
+        // The first 8 bytes of the holder store a GCHandle as an integer; the handle must already
+        // be allocated or the cast and Target access fail.
+        nint pointer = new IntPtr(*(long*)self);
+        GCHandle handle = (GCHandle)pointer;
+        return (ITool)handle.Target;
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe void FreeToolHandle(ToolGcHandle* self)
+    {
+        nint pointer = new IntPtr(*(long*)self);
+        GCHandle handle = (GCHandle)pointer;
+        handle.Free();
+        *(long*)self = 0L;
+    }
+
+    internal static unsafe void* DeleteToolInterface(ClrToolInterface* self, uint flags)
+    {
+        qe(self);
+        // Bit 0 of flags asks for the memory to be released after destruction, with the fixed
+        // object size of 592 bytes; without it only qe runs and the caller still owns the storage.
+        if ((flags & 1u) != 0u)
+        {
+            delete((void*)self, 592ul);
+        }
+        return (void*)self;
+    }
+
+    internal static unsafe void SetTool(msclr.ToolHolder* self, ITool newTool)
+    {
+        // Setting the same tool again is a no-op, so the current tool is not disposed while it is
+        // still in use.
+        if ((object)GetTool((ToolGcHandle*)self) != (object)newTool)
+        {
+            if ((object)GetTool((ToolGcHandle*)self) != null)
+            {
+                // The previous tool is disposed before the handle is repointed, because after that
+                // nothing in this holder refers to it any more.
+                IDisposable disposable = (object)GetTool((ToolGcHandle*)self) as IDisposable;
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+            SetToolHandle((ToolGcHandle*)self, newTool);
+        }
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe ToolGcHandle* SetToolHandle(ToolGcHandle* self, ITool tool)
+    {
+        nint pointer = new IntPtr(*(long*)self);
+        GCHandle handle = (GCHandle)pointer;
+        handle.Target = (object)tool;
+        return self;
+    }
+
+    internal static unsafe void DestroyContainerAr(std.Ticket* self)
+    {
+        qr((std.ListNodeBh*)self, (std.ContainerHeadBl*)self);
+    }
+
+    internal static unsafe std.ContainerNodeBg* AllocateContainerBg(std.ContainerHeadBl* self, ulong count)
+    {
+        // 461168601842738790 times 40 bytes is the largest node count that fits in 64 bits.
+        if (count > 461168601842738790ul)
+        {
+            nd();
+        }
+        ulong size = count * 40ul;
+        void* block;
+        if (size >= 4096ul)
+        {
+            block = ou(size);
+        }
+        else if (size != 0ul)
+        {
+            block = @new(size);
+        }
+        else
+        {
+            block = null;
+        }
+        return (std.ContainerNodeBg*)block;
+    }
+
+    internal static unsafe void DestroyContainerCc(std.ContainerHeadCc* self)
+    {
+        qy((std.ContainerHeadCb*)self);
+    }
+
+    internal static unsafe void DestroyContainerCa(std.ContainerHeadCa* self)
+    {
+        qy((std.ContainerHeadCb*)self);
+    }
+
+    internal static unsafe std.IteratorAv* InitIteratorAv(std.IteratorAv* self, std.ContainerNodeBg* node, std.ListNodeBh* list)
+    {
+        *(std.ContainerNodeBg**)self = node;
+        return self;
+    }
+
+    internal static unsafe std.IteratorBc* InitIteratorBc(std.IteratorBc* self, SRC.ArgumentBlock* argument, std._Container_base0* vector)
+    {
+        *(SRC.ArgumentBlock**)self = argument;
+        return self;
+    }
+
+    internal static unsafe void ReleaseContainerBz(std.ContainerHeadBz* self)
+    {
+    }
+
+    internal static unsafe SRC.Error* InitErrorRecord(SRC.Error* self, char* message)
+    {
+        rx((SRC.RecordList*)self, message, null, null, null, null);
+        return self;
+    }
+
+    internal static unsafe SRC.Dalladex.IncomingConnectionInterface** AllocateConnections(std.ContainerHeadBn* self, ulong count)
+    {
+        // Pointer-sized entries are 8 bytes each, so 2305843009213693951 is the largest count
+        // whose size fits in 64 bits.
+        if (count > 2305843009213693951ul)
+        {
+            nd();
+        }
+        ulong size = count * 8ul;
+        void* block;
+        if (size >= 4096ul)
+        {
+            block = ou(size);
+        }
+        else if (size != 0ul)
+        {
+            block = @new(size);
+        }
+        else
+        {
+            block = null;
+        }
+        return (SRC.Dalladex.IncomingConnectionInterface**)block;
+    }
+
+    internal static unsafe SRC.RecordList* AssignRecordList(SRC.RecordList* self, SRC.RecordList* other)
+    {
+        // Assigning a list to itself is skipped, because oc would clear the source before of
+        // copies from it.
+        if ((nint)self != (nint)other)
+        {
+            oc((std.WideBlock*)self);
+            of((std.WideBlock*)self, (std.WideBlock*)other);
+        }
+        return self;
+    }
+
+    internal static unsafe void ReleaseContainerAyRange(std.Descriptor* self, SRC.Dalladex.IncomingConnectionInterface** first, SRC.Dalladex.IncomingConnectionInterface** last)
+    {
+    }
+
+    internal static unsafe void DestroyContainerAy(std.Descriptor* self)
+    {
+        sk(self);
+    }
+
+    internal static unsafe void ReleaseResourceHolder(std.ResourceHolderDs* self)
+    {
+        ClrToolInterface* tool = *(ClrToolInterface**)self;
+        if (tool != null)
+        {
+            DeleteToolInterface(tool, 1u);
+        }
+    }
+
+    internal static unsafe void ReleaseConnectionBuffer(SRC.Dalladex.ConnectionBuffer* self)
+    {
+    }
+
+    internal static unsafe void LogException(CToolMessageHelper* self, Exception exception)
+    {
+        LogExceptionChain(self, exception);
+    }
+
+    internal static unsafe void LogException(CToolMessageHelper* self, AggregateException exception)
+    {
+        // Flatten merges nested AggregateExceptions, so every leaf exception is logged through
+        // LogExceptionChain with its own inner chain.
+        IEnumerator<Exception> enumerator = exception.Flatten().InnerExceptions.GetEnumerator();
+        try
+        {
+            while (enumerator.MoveNext())
+            {
+                Exception inner = enumerator.Current;
+                LogExceptionChain(self, inner);
+            }
+        }
+        finally
+        {
+            if (enumerator != null)
+            {
+                enumerator.Dispose();
+            }
+        }
+    }
+
+    internal static unsafe void LogExceptionChain(CToolMessageHelper* self, Exception exception)
+    {
+        Exception current = exception;
+        // The exception passed in must not be null; each level of the InnerException chain is
+        // logged as a separate message at level 3.
+        do
+        {
+            va(self, 3, current.ToString());
+            current = current.InnerException;
+        } while (current != null);
+    }
+
+    internal static void ThrowNestedLoadFailure(Exception innerException, Exception nestedException)
+    {
+        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+    }
+
+    internal static void ThrowLoadFailure(string errorMessage)
+    {
+        throw new b.ModuleLoadException(errorMessage);
+    }
+
+    internal static void ThrowLoadFailure(string errorMessage, Exception innerException)
+    {
+        throw new b.ModuleLoadException(errorMessage, innerException);
+    }
+
+    internal static void RegisterUnloadHandler(EventHandler handler)
+    {
+        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool __scrt_is_safe_for_managed_code()
+    {
+        // Reasons 0 and 1 are the process detach and attach phases, where managed code must not
+        // run.
+        uint reason = __scrt_native_dllmain_reason;
+        switch (reason)
+        {
+            case 0:
+            case 1:
+                return false;
+        }
+        return true;
+    }
+
+    [SecuritySafeCritical]
+    internal static unsafe int KeepAliveCookie(void* cookie)
+    {
+        // KeepAlive on a boxed constant only places a managed call at this point; the cookie
+        // itself is not used.
+        GC.KeepAlive((object)int.MaxValue);
+        return 0;
+    }
+
+    [SecuritySafeCritical]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsNativeStartupPending()
+    {
+        // Native startup is pending either when vp holds and lx is not yet set, or when vq holds,
+        // md is not set and the native state is still uninitialized.
+        return vp() && !lx || vq() && !md && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsShutdownComplete()
+    {
+        return lv;
+    }
+
+    internal static void ResetUnloadRegistered()
+    {
+        UnloadRegistered = 0;
+    }
+
+    internal static void ResetUnloadOnceFlag()
+    {
+        UnloadOnceFlag = 0;
+    }
+
+    internal static void ResetInitializedFlag()
+    {
+        InitializedFlag = false;
+    }
+
+    internal static void ResetManagedProgress()
+    {
+        ManagedProgress = b.Progress.NotStarted;
+    }
+
+    internal static void ResetStartupProgress()
+    {
+        StartupProgress = b.Progress.NotStarted;
+    }
+
+    internal static void ResetThreadProgress()
+    {
+        ThreadProgress = b.Progress.NotStarted;
+    }
+
+    internal static void ResetExitProgress()
+    {
+        ExitProgress = b.Progress.NotStarted;
+    }
+
+    [SecuritySafeCritical]
+    internal static unsafe void OnDefaultAppDomainLoadFailed(b.LanguageSupport* self)
+    {
+        // The message is stored before vt runs, so a load failure caused by vt reports that the
+        // default appdomain could not be initialised.
+        SetErrorMessage((ErrorHandle*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        vt();
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe void RegisterUnloadEvents(b.LanguageSupport* self)
+    {
+        SetErrorMessage((ErrorHandle*)self, "The C++ module failed to load during registration for the unload events.\n");
+        // The error text is set before registering, so a failure in AddHandler is reported as an
+        // unload registration error.
+        RegisterUnloadHandler(new EventHandler(OnAppDomainUnload));
+    }
+
+    [SecurityCritical]
+    internal static void RunAppExitCallback()
+    {
+        _app_exit_callback();
+    }
+
+    [SecurityCritical]
+    internal static unsafe int OnProcessExit(void* cookie)
+    {
+        // The exit callback runs first; _cexit only runs when ma shows native startup completed,
+        // and resetting the startup state afterwards lets a later load initialise again.
+        _exit_callback();
+        lx = false;
+        if (ma)
+        {
+            _cexit();
+            __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
+            ma = false;
+        }
+        md = false;
+        return 0;
+    }
+
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [SecurityCritical]
+    [PrePrepareMethod]
+    internal static void OnAppDomainUnload(object sender, EventArgs e)
+    {
+        // UnloadOnceFlag is swapped to 1 atomically so the exit callback and wk run at most once
+        // even if several unload notifications arrive; nothing happens until UnloadRegistered is
+        // nonzero.
+        if (UnloadRegistered != 0 && Interlocked.Exchange(ref UnloadOnceFlag, 1) == 0)
+        {
+            // The decrement result is captured before the exit callback runs, so wk is chosen by
+            // this call's own decrement and not by a value another thread changes later.
+            bool lastReference = Interlocked.Decrement(ref ly) == 0;
+            RunAppExitCallback();
+            if (lastReference)
+            {
+                wk();
+            }
+        }
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal static unsafe void HandleRegistrationFailure(b.LanguageSupport* self, Exception innerException)
+    {
+        // Any exception raised while undoing a failed load is rethrown together with the original
+        // one, so neither cause is lost.
+        try
+        {
+            bool lastReference = Interlocked.Decrement(ref ly) == 0;
+            RunAppExitCallback();
+            if (lastReference)
+            {
+                wk();
+            }
+        }
+        catch (Exception ex)
+        {
+            ThrowNestedLoadFailure(innerException, ex);
+        }
+        catch
+        {
+            ThrowNestedLoadFailure(innerException, null);
+        }
+    }
+
+    [SecurityCritical]
+    internal static unsafe b.LanguageSupport* AllocateLanguageSupportHandle(b.LanguageSupport* self)
+    {
+        AllocateErrorHandle((ErrorHandle*)self);
+        return self;
+    }
+
+    [SecurityCritical]
+    internal static unsafe void FreeLanguageSupportHandle(b.LanguageSupport* self)
+    {
+        FreeErrorHandle((ErrorHandle*)self);
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal static unsafe void LoadModule(b.LanguageSupport* self)
+    {
+        bool replace = false;
+        // The increment of ly sits in an empty try's finally so a thread abort cannot land between
+        // the increment and setting replace; replace then tells the catch blocks whether the count
+        // must be undone.
+        RuntimeHelpers.PrepareConstrainedRegions();
+        try
+        {
+            // The error text is set before each stage so that, on failure, GetErrorMessage reports
+            // the last stage reached; wh may replace it with a more specific message.
+            SetErrorMessage((ErrorHandle*)self, "The C++ module failed to load.\n");
+            RuntimeHelpers.PrepareConstrainedRegions();
+            try
+            {
+            }
+            finally
+            {
+                // ly counts loaded instances; HandleRegistrationFailure decrements it and runs wk
+                // only when it reaches zero, so this increment and that decrement must stay
+                // paired.
+                Interlocked.Increment(ref ly);
+                replace = true;
+            }
+            wh(self);
+        }
+        catch (Exception ex)
+        {
+            // Only roll back the count when the increment actually happened; otherwise ly would be
+            // decremented below the value it had before this call.
+            if (replace)
+            {
+                HandleRegistrationFailure(self, ex);
+            }
+            // ThrowLoadFailure always throws, so the load failure surfaces with whatever message
+            // the error handle holds at the moment of failure.
+            ThrowLoadFailure(GetErrorMessage((ErrorHandle*)self), ex);
+        }
+        catch
+        {
+            if (replace)
+            {
+                HandleRegistrationFailure(self, null);
+            }
+            ThrowLoadFailure(GetErrorMessage((ErrorHandle*)self), null);
+        }
+    }
+
+    [SecuritySafeCritical]
+    internal static unsafe string GetErrorMessage(ErrorHandle* self)
+    {
+        nint pointer = new IntPtr(*(long*)self);
+        GCHandle handle = (GCHandle)pointer;
+        return (string)handle.Target;
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe ErrorHandle* SetErrorMessage(ErrorHandle* self, string message)
+    {
+        nint pointer = new IntPtr(*(long*)self);
+        GCHandle handle = (GCHandle)pointer;
+        handle.Target = (object)message;
+        return self;
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe void FreeErrorHandle(ErrorHandle* self)
+    {
+        nint pointer = new IntPtr(*(long*)self);
+        GCHandle handle = (GCHandle)pointer;
+        handle.Free();
+        *(long*)self = 0L;
+    }
+
+    [SecuritySafeCritical]
+    [DebuggerStepThrough]
+    internal static unsafe ErrorHandle* AllocateErrorHandle(ErrorHandle* self)
+    {
+        // The handle is allocated with a null target so that SetErrorMessage can later replace the
+        // target without allocating again; FreeErrorHandle must free it exactly once.
+        IntPtr value = (IntPtr)GCHandle.Alloc((object)null);
+        *(void**)self = value.ToPointer();
+        return self;
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe ValueType GetManagedHandleValue()
+    {
+        if (ManagedHandle != null)
+        {
+            nint pointer = new IntPtr(ManagedHandle);
+            return GCHandle.FromIntPtr(pointer);
+        }
+        return null;
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe void SetManagedHandle(object value)
+    {
+        // ManagedHandle is cleared before ww stores the new value, so no reader picks up the old
+        // pointer in between.
+        ManagedHandle = null;
+        ww(value);
+    }
+
+    [DebuggerStepThrough]
+    [SecurityCritical]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool HasManagedHandle()
+    {
+        return wx() != null;
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static void IncrementScope()
+    {
+        // The first entry creates the managed handle and resets the count, so ActivationCount
+        // always counts from the creation of the current handle.
+        if (!HasManagedHandle())
+        {
+            SetManagedHandle(new object());
+            ActivationCount = 0;
+        }
+        ActivationCount = ActivationCount + 1;
+    }
+
+    [DebuggerStepThrough]
+    [SecurityCritical]
+    internal static void DecrementScope()
+    {
+        ActivationCount = ActivationCount - 1;
+        // When the last scope exits, wy runs; every EnsureScope call needs a matching ExitScope or
+        // the count never returns to zero.
+        if (ActivationCount == 0)
+        {
+            wy();
+        }
+    }
+
+    [DebuggerStepThrough]
+    [SecurityCritical]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool EnsureScope()
+    {
+        IncrementScope();
+        return HasManagedHandle();
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static void ExitScope()
+    {
+        DecrementScope();
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe int _initatexit_m()
+    {
+        int result = 0;
+        if (EnsureScope())
+        {
+            // 256 bytes hold 32 function pointers of 8 bytes each, matching the list size of 32
+            // set below; begin and end are set equal, so the list starts empty.
+            IntPtr block = Marshal.AllocHGlobal(256);
+            // Pointers are stored encoded with EncodePointer, so every reader has to call
+            // DecodePointer before using them.
+            mp = (delegate*<void>*)EncodePointer(block.ToPointer());
+            mu = mp;
+            mq = 32ul;
+            result = 1;
+        }
+        return result;
+    }
+
+    [DebuggerStepThrough]
+    [SecurityCritical]
+    internal static unsafe int _initatexit_app_domain()
+    {
+        if (EnsureScope())
+        {
+            IntPtr block = Marshal.AllocHGlobal(256);
+            __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(block.ToPointer());
+            __onexitend_app_domain = __onexitbegin_app_domain;
+            __exit_list_size_app_domain = 32ul;
+        }
+        // Unlike _initatexit_m, this always reports success, even when no scope was set up.
+        return 1;
+    }
+
+    [DebuggerStepThrough]
+    internal static ModuleHandle GetThisModuleHandle()
+    {
+        return typeof(b.ThisModule).Module.ModuleHandle;
+    }
+
+    [SecurityCritical]
+    [DebuggerStepThrough]
+    internal static unsafe delegate*<void*> ResolveMethodPointer(delegate*<void*> methodToken)
+    {
+        IntPtr functionPointer;
+        RuntimeMethodHandle methodHandle;
+        ModuleHandle module = GetThisModuleHandle();
+        // The method token is resolved against this module only, so tokens from another module
+        // resolve to the wrong method or fail.
+        methodHandle = module.ResolveMethodHandle((int)(nint)methodToken);
+        functionPointer = methodHandle.GetFunctionPointer();
+        return (delegate*<void*>)functionPointer.ToPointer();
+    }
+}
