@@ -7,6 +7,7 @@ using System.IO;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Torlatix.Vantage.Setup.UI.Utility;
 
+[assembly: BootstrapperApplication(typeof(Torlatix.Vantage.Setup.UI.App))]
 namespace Torlatix.Vantage.Setup.UI
 {
     /// <summary>

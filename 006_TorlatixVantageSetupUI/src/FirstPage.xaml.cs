@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using Torlatix.Vantage.Setup.UI.Utility;
 
 using System.Windows;
 using System.Windows.Threading;

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Security.Principal;
 
-using Torlatix.Vantage.Setup.UI.Properties;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Torlatix.Vantage.Setup.UI.Utility;
 using System.Windows.Forms;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Torlatix.Vantage.Setup.UI.Utility;
-using Torlatix.Vantage.Setup.UI.Properties;
 
 namespace Torlatix.Vantage.Setup.UI
 {

@@ -3,17 +3,6 @@ using Torlatix.Vantage.Setup.UI.Utility;
 
 namespace Torlatix.Vantage.Setup.UI
 {
-    public interface IRequiredAppInfo
-    {        
-        bool IsRequired { get; }
-        bool IsInstalled { get; }
-        string AppName { get; }
-        string InstallationPath { get; }
-        string DefaultInstallationPath { get; }
-        bool ProceedAnyway { get; }
-        IEnumerable<string> CopiedFiles { get; }
-    }
-
     /// <summary>
     /// Stands in when no required application is configured, so callers need no null checks.
     /// </summary>

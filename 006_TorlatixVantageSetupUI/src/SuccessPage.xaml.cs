@@ -28,7 +28,7 @@ namespace Torlatix.Vantage.Setup.UI
             }
 
             //显示需要手动复制文件的提示
-            if (Model.InstallAction == LaunchAction.Layout
+            if (Model.InstallAction == LaunchAction.Install
                  && Model.RequiredApp.IsRequired
                  && !Model.RequiredApp.IsInstalled
                  && Model.RequiredApp.CopiedFiles.Count() > 0)

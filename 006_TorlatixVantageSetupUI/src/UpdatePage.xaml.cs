@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using Torlatix.Vantage.Setup.UI.Utility;
 
 namespace Torlatix.Vantage.Setup.UI
 {
