@@ -437,6 +437,7 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 					if (FindObjectCluster(nestedObjectMigration) != objectMigration)
 					{
 						DiscardMigrationList(objectMigration, migrationListPerField);
+						continue;
 					}
 				}
 				else

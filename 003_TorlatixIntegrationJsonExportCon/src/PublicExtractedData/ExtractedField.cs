@@ -438,7 +438,7 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 			{
 				case FieldType.Concept:
 					var o = ObjectValue;
-					hash.Add(o);
+					hash.Add(o?.Id);
 					break;
 
 				case FieldType.Boolean:

@@ -224,7 +224,7 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 			Code.NotNull(field, nameof(field));
 			// Succeeds only for the exact instance stored. An equal list that is a different
 			// instance returns false and leaves the collection unchanged.
-			if (!ReferenceEquals(field.ExtractedObject, ExtractedObject))
+			if (!field.IsLinked || !ReferenceEquals(field.ExtractedObject, ExtractedObject))
 				return false;
 
 			var fieldId = field.ConceptField.Id;
@@ -249,10 +249,7 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		public bool Contains(ExtractedFieldList field)
 		{
 			Code.NotNull(field, nameof(field));
-			if (!ReferenceEquals(field.ExtractedObject, ExtractedObject))
-				return false;
-			// A list whose owner reference matches but is not linked is treated as absent.
-			if (!field.IsLinked)
+			if (!field.IsLinked || !ReferenceEquals(field.ExtractedObject, ExtractedObject))
 				return false;
 
 			if (!_fieldMap.TryGetValue(field.ConceptField.Id, out var fieldList))
@@ -400,7 +397,6 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		{
 			var hc = new HashCode();
 
-			hc.Add(Count);
 			// Uses sorted order so the hash does not depend on dictionary order. Empty lists are
 			// skipped, as in Equals.
 			foreach (var fl in SortedList)

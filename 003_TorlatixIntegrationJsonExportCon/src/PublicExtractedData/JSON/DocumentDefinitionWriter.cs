@@ -114,7 +114,10 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData.JSON
 				Writer.WritePropertyName("ValueConcepts");
 				Writer.WriteStartArray();
 				foreach (var concept in newConcepts)
-					WriteJson(concept);
+					if (_writtenConcepts.Contains(concept.Id))
+						(existingConceptIds ??= new List<OID>()).Add(concept.Id);
+					else
+						WriteJson(concept);
 				Writer.WriteEndArray();
 			}
 			if (existingConceptIds != null)
