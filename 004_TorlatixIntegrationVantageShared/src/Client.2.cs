@@ -1,7 +1,6 @@
 namespace Torlatix.Integration.Vantage.Shared.PublicApi
 {
     using System = global::System;
-    using System.ComponentModel.DataAnnotations;
     using System.IO;
     using System.Linq;
     using Torlatix.Integration.Vantage.Shared.PublicApi.Contracts;

@@ -1,10 +1,11 @@
-using System = global::System;
 using global::System.Collections.Generic;
 using global::Newtonsoft.Json;
 using global::Torlatix.Integration.Vantage.Shared.PublicApi.Contracts;
 
 namespace Torlatix.Integration.Vantage.Shared.PublicApi
 {
+    using System = global::System;
+
     public partial class Client : System.IDisposable
     {
         /// <summary>
@@ -414,6 +415,954 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
         public virtual global::System.Threading.Tasks.Task<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.NewTransactionResult> ApiPublicapiV1TransactionsPostAsync(Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.TransactionCreateRequest body)
         {
             return ApiPublicapiV1TransactionsPostAsync(body, global::System.Threading.CancellationToken.None);
+        }
+
+        /// <summary>Creates a new transaction. </summary>
+        /// <param name="body">Transaction parameters</param>
+        /// <returns>Success</returns>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.NewTransactionResult> ApiPublicapiV1TransactionsPostAsync(Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.TransactionCreateRequest body, global::System.Threading.CancellationToken cancellationToken)
+        {
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/transactions");
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    var content_ = new global::System.Net.Http.StringContent(JsonConvert.SerializeObject(body, _settings.Value));
+                    content_.Headers.ContentType = global::System.Net.Http.Headers.MediaTypeHeaderValue.Parse("application/json-patch+json");
+                    request_.Content = content_;
+                    request_.Method = new global::System.Net.Http.HttpMethod("POST");
+                    request_.Headers.Accept.Add(global::System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("text/plain"));
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.NewTransactionResult>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            return objectResponse_.Object;
+                        }
+                        else
+                        if (status_ == 400)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Some parameters are invalid", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Forbidden", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 404)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Skill not found", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
+        }
+
+        /// <summary>Adds the files to the transaction. </summary>
+        /// <param name="transactionId">Transaction identifier</param>
+        /// <param name="model">Model</param>
+        /// <param name="files">Transaction files</param>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task ApiPublicapiV1TransactionsFilesAsync(System.Guid transactionId, Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.TransactionMetadataDto model, System.Collections.Generic.IEnumerable<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.FileParameter> files)
+        {
+            var cancellationToken = global::System.Threading.CancellationToken.None;
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/transactions/{transactionId}/files");
+            url_.Replace("{transactionId}", System.Uri.EscapeDataString(ConvertToString(transactionId, System.Globalization.CultureInfo.InvariantCulture)));
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    var boundary_ = System.Guid.NewGuid().ToString();
+                    var content_ = new global::System.Net.Http.MultipartFormDataContent(boundary_);
+                    content_.Headers.Remove("Content-Type");
+                    content_.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data; boundary=" + boundary_);
+                    if (model == null)
+                        throw new System.ArgumentNullException("model");
+                    var model_content_ = new global::System.Net.Http.StringContent(JsonConvert.SerializeObject(model, _settings.Value));
+
+                    content_.Add(model_content_, "Model");
+
+                    if (files == null)
+                        throw new System.ArgumentNullException("files");
+                    foreach (var item_ in files) {
+                        var filesContent_ = new global::System.Net.Http.StreamContent(item_.Data);
+                        if (!string.IsNullOrEmpty(item_.ContentType))
+                            filesContent_.Headers.ContentType = global::System.Net.Http.Headers.MediaTypeHeaderValue.Parse(item_.ContentType);
+
+                        content_.Add(
+                            filesContent_,
+                            "Files",
+                            item_.FileName ?? "Files");
+                    }
+
+                    request_.Content = content_;
+                    request_.Method = new global::System.Net.Http.HttpMethod("POST");
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200)
+                        {
+                            return;
+                        }
+                        else
+                        if (status_ == 400)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Invalid required parameter or max file size exceeded", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction belongs to another tenant", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 404)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction not found", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 409)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Max files count exceeded", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
+        }
+
+        /// <summary>Starts the processing of the transaction. </summary>
+        /// <param name="transactionId">Transaction identifier</param>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task ApiPublicapiV1TransactionsStartAsync(System.Guid transactionId)
+        {
+            var cancellationToken = global::System.Threading.CancellationToken.None;
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/transactions/{transactionId}/start");
+            url_.Replace("{transactionId}", System.Uri.EscapeDataString(ConvertToString(transactionId, System.Globalization.CultureInfo.InvariantCulture)));
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    request_.Content = new global::System.Net.Http.StringContent(string.Empty, System.Text.Encoding.UTF8, "application/json");
+                    request_.Method = new global::System.Net.Http.HttpMethod("POST");
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200)
+                        {
+                            return;
+                        }
+                        else
+                        if (status_ == 400)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Some parameters are invalid", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction belongs to another tenant", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 404)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction not found", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
+        }
+
+        /// <summary>Creates a transaction with the files and starts it. </summary>
+        /// <param name="skillId">Skill identifier</param>
+        /// <param name="model">Model</param>
+        /// <param name="files">Transaction files</param>
+        /// <returns>Success</returns>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.CreatedTransactionResult> ApiPublicapiV1TransactionsLaunchAsync(string skillId, Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.TransactionLaunchMetadataDto model, System.Collections.Generic.IEnumerable<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.FileParameter> files, global::System.Threading.CancellationToken cancellationToken)
+        {
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/transactions/launch");
+            url_.Append("?").Append(System.Uri.EscapeDataString("skillId")).Append("=").Append(System.Uri.EscapeDataString(ConvertToString(skillId, System.Globalization.CultureInfo.InvariantCulture)));
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    var boundary_ = System.Guid.NewGuid().ToString();
+                    var content_ = new global::System.Net.Http.MultipartFormDataContent(boundary_);
+                    content_.Headers.Remove("Content-Type");
+                    content_.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data; boundary=" + boundary_);
+                    if (model == null)
+                        throw new System.ArgumentNullException("model");
+                    var model_content_ = new global::System.Net.Http.StringContent(JsonConvert.SerializeObject(model, _settings.Value));
+
+                    content_.Add(model_content_, "Model");
+
+                    if (files == null)
+                        throw new System.ArgumentNullException("files");
+                    foreach (var item_ in files) {
+                        var filesContent_ = new global::System.Net.Http.StreamContent(item_.Data);
+                        if (!string.IsNullOrEmpty(item_.ContentType))
+                            filesContent_.Headers.ContentType = global::System.Net.Http.Headers.MediaTypeHeaderValue.Parse(item_.ContentType);
+
+                        content_.Add(
+                            filesContent_,
+                            "Files",
+                            item_.FileName ?? "Files");
+                    }
+
+                    request_.Content = content_;
+                    request_.Method = new global::System.Net.Http.HttpMethod("POST");
+                    request_.Headers.Accept.Add(global::System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("text/plain"));
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.CreatedTransactionResult>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            return objectResponse_.Object;
+                        }
+                        else
+                        if (status_ == 400)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Invalid required parameter or max file size exceeded", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Forbidden", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 404)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Skill not found", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 409)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Max files count exceeded", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// This overload reads the transaction with no cancellation token.
+        /// </summary>
+        public virtual global::System.Threading.Tasks.Task<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.TransactionDto> ApiPublicapiV1TransactionsGetAsync(System.Guid transactionId)
+        {
+            return ApiPublicapiV1TransactionsGetAsync(transactionId, global::System.Threading.CancellationToken.None);
+        }
+
+        /// <summary>Returns the transaction with its status and documents. </summary>
+        /// <param name="transactionId">Transaction identifier</param>
+        /// <returns>Success</returns>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.TransactionDto> ApiPublicapiV1TransactionsGetAsync(System.Guid transactionId, global::System.Threading.CancellationToken cancellationToken)
+        {
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/transactions/{transactionId}");
+            url_.Replace("{transactionId}", System.Uri.EscapeDataString(ConvertToString(transactionId, System.Globalization.CultureInfo.InvariantCulture)));
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    request_.Method = new global::System.Net.Http.HttpMethod("GET");
+                    request_.Headers.Accept.Add(global::System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("text/plain"));
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.TransactionDto>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            return objectResponse_.Object;
+                        }
+                        else
+                        if (status_ == 400)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Some parameters are invalid", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction belongs to another tenant", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 404)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction not found", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
+        }
+
+        /// <summary>Deletes the transaction. </summary>
+        /// <param name="transactionId">Transaction identifier</param>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task ApiPublicapiV1TransactionsDeleteAsync(System.Guid transactionId)
+        {
+            var cancellationToken = global::System.Threading.CancellationToken.None;
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/transactions/{transactionId}");
+            url_.Replace("{transactionId}", System.Uri.EscapeDataString(ConvertToString(transactionId, System.Globalization.CultureInfo.InvariantCulture)));
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    request_.Method = new global::System.Net.Http.HttpMethod("DELETE");
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200)
+                        {
+                            return;
+                        }
+                        else
+                        if (status_ == 400)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Some parameters are invalid", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction belongs to another tenant", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 404)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction not found", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// This overload downloads the file with no cancellation token. The caller must dispose the
+        /// returned FileResponse to release the connection.
+        /// </summary>
+        public virtual global::System.Threading.Tasks.Task<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.FileResponse> ApiPublicapiV1TransactionsFilesDownloadAsync(System.Guid transactionId, string fileId)
+        {
+            return ApiPublicapiV1TransactionsFilesDownloadAsync(transactionId, fileId, global::System.Threading.CancellationToken.None);
+        }
+
+        /// <summary>Downloads a result file of the transaction. </summary>
+        /// <param name="transactionId">Transaction identifier</param>
+        /// <param name="fileId">File identifier</param>
+        /// <returns>Success</returns>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.FileResponse> ApiPublicapiV1TransactionsFilesDownloadAsync(System.Guid transactionId, string fileId, global::System.Threading.CancellationToken cancellationToken)
+        {
+            if (fileId == null)
+                throw new System.ArgumentNullException("fileId");
+
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/transactions/{transactionId}/files/{fileId}/download");
+            url_.Replace("{transactionId}", System.Uri.EscapeDataString(ConvertToString(transactionId, System.Globalization.CultureInfo.InvariantCulture)));
+            url_.Replace("{fileId}", System.Uri.EscapeDataString(ConvertToString(fileId, System.Globalization.CultureInfo.InvariantCulture)));
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    request_.Method = new global::System.Net.Http.HttpMethod("GET");
+                    request_.Headers.Accept.Add(global::System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("application/octet-stream"));
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200 || status_ == 206)
+                        {
+                            var responseStream_ = response_.Content == null ? System.IO.Stream.Null : await response_.Content.ReadAsStreamAsync().ConfigureAwait(false);
+                            var fileResponse_ = new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.FileResponse(status_, headers_, responseStream_, null, response_); disposeClient_ = false; disposeResponse_ = false; // response is disposed by FileResponse
+                            return fileResponse_;
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction belongs to another tenant", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 404)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Transaction not found", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// This overload lists the skills with no cancellation token.
+        /// </summary>
+        public virtual global::System.Threading.Tasks.Task<System.Collections.Generic.ICollection<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.SkillListItemDto>> ApiPublicapiV1SkillsGetAsync()
+        {
+            return ApiPublicapiV1SkillsGetAsync(global::System.Threading.CancellationToken.None);
+        }
+
+        /// <summary>Returns the published skills. </summary>
+        /// <returns>Success</returns>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task<System.Collections.Generic.ICollection<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.SkillListItemDto>> ApiPublicapiV1SkillsGetAsync(global::System.Threading.CancellationToken cancellationToken)
+        {
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/skills");
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    request_.Method = new global::System.Net.Http.HttpMethod("GET");
+                    request_.Headers.Accept.Add(global::System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("text/plain"));
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<System.Collections.Generic.ICollection<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.SkillListItemDto>>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            return objectResponse_.Object;
+                        }
+                        else
+                        if (status_ == 400)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Some parameters are invalid", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Forbidden", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
+        }
+
+        /// <summary>Returns the skill with its fields. </summary>
+        /// <param name="skillId">Skill identifier</param>
+        /// <returns>Success</returns>
+        /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
+        public virtual async global::System.Threading.Tasks.Task<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.SkillDto> ApiPublicapiV1SkillsGetAsync(string skillId)
+        {
+            var cancellationToken = global::System.Threading.CancellationToken.None;
+            if (skillId == null)
+                throw new System.ArgumentNullException("skillId");
+
+            var url_ = new System.Text.StringBuilder();
+            url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
+                .Append("/api/publicapi/v1/skills/{skillId}");
+            url_.Replace("{skillId}", System.Uri.EscapeDataString(ConvertToString(skillId, System.Globalization.CultureInfo.InvariantCulture)));
+
+            var client_ = _httpClient;
+            var disposeClient_ = false;
+            try
+            {
+                using (var request_ = new global::System.Net.Http.HttpRequestMessage())
+                {
+                    request_.Method = new global::System.Net.Http.HttpMethod("GET");
+                    request_.Headers.Accept.Add(global::System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("text/plain"));
+
+                    var url__ = url_.ToString();
+                    request_.RequestUri = new System.Uri(url__, System.UriKind.RelativeOrAbsolute);
+
+                    PrepareRequest(client_, request_, url__);
+
+                    var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                    var disposeResponse_ = true;
+                    try
+                    {
+                        var headers_ = global::System.Linq.Enumerable.ToDictionary(response_.Headers, h_ => h_.Key, h_ => h_.Value);
+                        if (response_.Content != null && response_.Content.Headers != null)
+                        {
+                            foreach (var item_ in response_.Content.Headers)
+                                headers_[item_.Key] = item_.Value;
+                        }
+
+                        ProcessResponse(client_, response_);
+
+                        var status_ = (int)response_.StatusCode;
+                        if (status_ == 200)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.SkillDto>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            return objectResponse_.Object;
+                        }
+                        else
+                        if (status_ == 400)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Some parameters are invalid", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 403)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Forbidden", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        if (status_ == 404)
+                        {
+                            var objectResponse_ = await ReadObjectResponseAsync<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>(response_, headers_, cancellationToken).ConfigureAwait(false);
+                            if (objectResponse_.Object == null)
+                            {
+                                throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("Response was null which was not expected.", status_, objectResponse_.Text, headers_, null);
+                            }
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException<Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ProblemDetails>("Skill not found", status_, objectResponse_.Text, headers_, objectResponse_.Object, null);
+                        }
+                        else
+                        {
+                            var responseText_ = response_.Content == null ? null : await response_.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            throw new Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, responseText_, headers_, null);
+                        }
+                    }
+                    finally
+                    {
+                        if (disposeResponse_)
+                            response_.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                if (disposeClient_)
+                    client_.Dispose();
+            }
         }
     }
 }

@@ -106,7 +106,7 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
             if (filterHiddenFields && extractedField.Hidden)
                 return;
 
-            if (extractedField.FieldType == ExtractedFieldType.Object)
+            if (extractedField.FieldType == ExtractedFieldType.Concept)
             {
                 foreach (var conceptField in extractedField.ValueConcepts)
                 {
@@ -158,7 +158,7 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
                 // Top-level names carry no prefix, so the root level gives "Total" rather than
                 // "::Total".
                 string name = parentName.Length > 0 ? $"{parentName}::{extractedField.ConceptField.Name}" : extractedField.ConceptField.Name;
-                if (extractedField.FieldType == ExtractedFieldType.Object)
+                if (extractedField.FieldType == ExtractedFieldType.Concept)
                 {
                     ProcessExtractedFieldListCollection(name, extractedField.ObjectValue.Fields, map, filterHiddenFields);
                 }

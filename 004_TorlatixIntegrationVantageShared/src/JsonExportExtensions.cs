@@ -113,12 +113,12 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
             {
                 // This check reads the concept field's type while the table branch below reads the
                 // field's own type, so both branches run only if those two disagree.
-                if (field.ConceptField.FieldType != FieldType.Table)
+                if (field.ConceptField.FieldType != FieldType.Concept)
                 {
                     AddFieldToCollection(resultFieldValues, field, parentCollectionName);
                 }
 
-                if (field.FieldType == FieldType.Table)
+                if (field.FieldType == FieldType.Concept)
                 {
                     string sectionName;
                     if (string.IsNullOrEmpty(parentCollectionName))

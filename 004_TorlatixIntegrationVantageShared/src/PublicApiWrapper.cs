@@ -35,8 +35,8 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
                         userName,
                         password,
                         clientId: "<client-id>",
-                        secret: "<client-secret>",
-                        scope: "",
+                        clientSecret: "<client-secret>",
+                        scopes: "",
                         tenant: tenant),
                     ignoreSslErrors))
         {
@@ -52,8 +52,8 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
                         userName,
                         password,
                         clientId: "<client-id>",
-                        secret: "<client-secret>",
-                        scope: "",
+                        clientSecret: "<client-secret>",
+                        scopes: "",
                         tenant: tenant),
                     ignoreSslErrors))
         {
