@@ -27,7 +27,6 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
 				Configuration.UserPassword,
 				clientId: "<client-id>",
 				clientSecret: "<client-secret>",
-				rootCaCertificateThumbprint: "",
 				tenant: Configuration.Tenant
 			);
 
@@ -37,7 +36,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
 				? new ProxySettings(Configuration.ProxyServer?.ToString(), Configuration.ProxyUserName, Configuration.ProxyPassword)
 				: null;
 
-			var settings = new PublicApiSettings(Configuration.ServerUrl.ToString(), proxySettings, authSettings, verifyHostnameInCertificate: true);
+			var settings = new PublicApiSettings(Configuration.ServerUrl.ToString(), proxySettings, authSettings, ignoreSslErrors: false);
 			return new Client(settings, new InMemoryTokenStore<string>());
 		}
 	}

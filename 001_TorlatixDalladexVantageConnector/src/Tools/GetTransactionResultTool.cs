@@ -19,10 +19,8 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
 			using (var api = CreatePublicApiClient())
 			using (var cts = new CancellationTokenSource(Configuration.Timeout))
 			{
-				// The second check reports the wrong parameter name, so read its message with
-				// care.
 				Code.NotNull(input?.TransactionId, nameof(input.TransactionId));
-				Code.NotNullNorEmpty(input?.OutputPath, nameof(input.TransactionId));
+				Code.NotNullNorEmpty(input?.OutputPath, nameof(input.OutputPath));
 
 				VantageLogger.Log($"Getting results for transaction '{input.TransactionId}'...");
 
@@ -30,7 +28,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
 				// call and all downloads.
 				var transaction = api.CallAsync(client => client.ApiPublicapiV1TransactionsGetAsync(System.Guid.Parse(input.TransactionId), cts.Token)).AsSync();
 
-				if (transaction.Status != TransactionStatus.Completed)
+				if (transaction.Status != TransactionStatus.Processed)
 				{
 					VantageLogger.Log($"Transaction '{transaction.Id}' status is '{transaction.Status}'. Transaction must be processed before getting results.");
 					return new[] { new GetTransactionResultOutput($"Transaction '{transaction.Id}' status is '{transaction.Status}'. Transaction must be processed before getting results.") };

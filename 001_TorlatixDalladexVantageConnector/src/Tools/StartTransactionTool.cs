@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Torlatix.Dalladex.Vantage.Connector.Models;
+using Torlatix.Integration.Vantage.Shared.PublicApi;
 using Torlatix.Integration.Vantage.Shared.PublicApi.Contracts;
 using CodeJam;
 using CodeJam.Collections;
@@ -102,7 +103,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
         {
             RegistrationParameters = tranRegParams.IsNullOrEmpty()
                 ? new List<TransactionRegistrationParameter>()
-                : new KeyValueFieldParser().ParseParameterList(tranRegParams).Select(x => new TransactionRegistrationParameter { Key = x.key, Value = x.value }).ToList(),
+                : new KeyValueFieldParser().ParseParameterList(tranRegParams).Select(x => new TransactionRegistrationParameter { Key = x.Key, Value = x.Value }).ToList(),
             Files = files.Select(f => new TransactionFileMetadataDto
             {
                 RegistrationParameters = f.FileParams.Select(r => new TransactionFileRegistrationParameter

@@ -13,15 +13,18 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
         /// </summary>
         public bool SkillNameRequired { get; }
 
+        public bool IsDeployable { get; }
+
         /// <summary>
         /// Initializes a new instance of the <see cref="VantageToolAttribute"/> class.
         /// </summary>
         /// <param name="skillNameRequired">Skill name required</param>
-        public VantageToolAttribute(bool skillNameRequired = false)
+        public VantageToolAttribute(bool skillNameRequired = false, bool isDeployable = true)
         {
             // Inherited is true, so tools derived from a marked class keep its skill-name
             // requirement.
             SkillNameRequired = skillNameRequired;
+            IsDeployable = isDeployable;
         }
     }
 }

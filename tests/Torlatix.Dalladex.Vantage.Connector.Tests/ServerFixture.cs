@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Torlatix.Dalladex.Vantage.Connector.Tools;
+using Xunit;
+
+namespace Torlatix.Dalladex.Vantage.Connector.Tests
+{
+	/// <summary>
+	/// Hosts the Vantage stand-in in-process on a free loopback port for the tests of one class.
+	/// </summary>
+	public sealed class ServerFixture : IAsyncLifetime
+	{
+		public WebApplication App { get; private set; }
+
+		public string BaseUrl { get; private set; }
+
+		public async Task InitializeAsync()
+		{
+			App = await VantageServer.Server.StartAsync("http://127.0.0.1:0");
+			BaseUrl = App.Urls.First();
+		}
+
+		public async Task DisposeAsync() => await App.DisposeAsync();
+	}
+
+	internal static class TestData
+	{
+		public static readonly string LogPath = Path.Combine(Path.GetTempPath(), $"vantage-connector-tests-{Guid.NewGuid():N}.log");
+
+		/// <summary>
+		/// VantageLogger reads its variable once per process, so it is set before any test runs.
+		/// </summary>
+		[ModuleInitializer]
+		internal static void SetLogPath() => Environment.SetEnvironmentVariable("VANTAGE_CONNECTOR_LOG_FILEPATH", LogPath);
+
+		public static string Sample(string name) => Path.Combine(AppContext.BaseDirectory, "samples", name);
+
+		public static string Config(string baseUrl, string extra = "<SkillName>Invoice</SkillName>", string user = "robot", string password = "robot-pass") =>
+			$"<Configuration><ServerUrl>{baseUrl}</ServerUrl><UserName>{user}</UserName><UserPassword>{password}</UserPassword>{extra}</Configuration>";
+
+		/// <summary>
+		/// Writes a value in the form SecureStringDecoder reads: base64 of the UTF-8 text, each of its
+		/// characters as low and high hex digit followed by their XOR digit, after "altrx".
+		/// </summary>
+		public static string Altrx(string plain) =>
+			"altrx" + string.Concat(Convert.ToBase64String(Encoding.UTF8.GetBytes(plain)).Select(c => $"{c & 15:x}{c >> 4:x}{(c & 15) ^ (c >> 4):x}"));
+
+		public static T Tool<T>(string xml)
+			where T : class, ITool, new()
+		{
+			var tool = VantageToolFactory.FromConfigurationXml<T>(xml, out var err);
+			Assert.True(tool != null, err);
+			return tool;
+		}
+
+		public static List<IReadOnlyDictionary<string, object>> Run(this ITool tool, params (string Key, object Value)[] input) =>
+			tool.ProcessRecord(input.ToDictionary(x => x.Key, x => x.Value)).ToList();
+	}
+}
