@@ -175,9 +175,9 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
                     value.Add(new FieldValue
                     {
                         Value = extractedField.StringValue,
-                        RawValue = extractedField?.Annotations?[0]?.RawValue,
+                        RawValue = extractedField?.Annotations?.FirstOrDefault()?.RawValue,
                         BooleanValue = extractedField.BooleanValue ?? false,
-                        EnumValue = extractedField.EnumValue.GetValueOrDefault().ToString(),
+                        EnumValue = extractedField.EnumValue?.Name,
                         Type = extractedField.FieldType
                     });
                 }

@@ -209,10 +209,10 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
             }
             catch (Exception ex)
             {
-                return Resource.TransactionDeletedWithError + " " + ex.Message;
+                return string.Format(Resource.TransactionDeletedWithError, transactionId, ex.Message);
             }
 
-            return Resource.TransactionDeletedSuccessfully;
+            return string.Format(Resource.TransactionDeletedSuccessfully, transactionId);
         }
 
         #region IDisposable Support

@@ -55,7 +55,7 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi.Models
                 return new ApiWrapperException(response.StatusCode, ex.Message);
             // Prefers the inner exception's message, which usually names the underlying cause.
             var exceptionMessage = ex.InnerException == null ? ex.Message : ex.InnerException.Message;
-            return new ApiWrapperException(Resource.CommonError + " " + exceptionMessage);
+            return new ApiWrapperException(string.Format(Resource.CommonError, exceptionMessage));
         }
 
         /// <summary>
