@@ -155,6 +155,8 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 			{
 				ex = new InvalidOperationException("Authorization failed. Please check your credentials. If user has access to multiple tenants, specify Tenant to use.", ex);
 			}
+			if (message != null)
+				ex = new TimeoutException(message, ex);
 
 			_logger.Error($"{ex}");
 			return ex;

@@ -89,7 +89,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Infrastructure
 		/// <summary>
 		/// Null table gives null; a table with no rows gives an empty sequence.
 		/// </summary>
-		public static IEnumerable<T> ToDto<T>(DataTable table)
+		public static IEnumerable<T> ToDto<T>(this DataTable table)
 			where T : BpDto, new()
 		{
 			var type = typeof(T);
