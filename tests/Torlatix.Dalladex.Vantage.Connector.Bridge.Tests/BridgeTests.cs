@@ -6,28 +6,11 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using SRC.Dalladex;
 using Torlatix.Dalladex.Vantage.Connector.Tools;
+using VantageServer.Testing;
 using Xunit;
 
 namespace Torlatix.Dalladex.Vantage.Connector.Bridge.Tests
 {
-	/// <summary>
-	/// Hosts the Vantage stand-in in-process on a free loopback port.
-	/// </summary>
-	public sealed class ServerFixture : IAsyncLifetime
-	{
-		public WebApplication App { get; private set; }
-
-		public string BaseUrl { get; private set; }
-
-		public async Task InitializeAsync()
-		{
-			App = await VantageServer.Server.StartAsync("http://127.0.0.1:0");
-			BaseUrl = App.Urls.First();
-		}
-
-		public async Task DisposeAsync() => await App.DisposeAsync();
-	}
-
 	/// <summary>
 	/// Plays the engine: keeps what the bridge hands it.
 	/// </summary>

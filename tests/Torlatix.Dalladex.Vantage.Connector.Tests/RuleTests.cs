@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Torlatix.Dalladex.Vantage.Connector.Tools;
+using VantageServer.Testing;
 using Xunit;
 
 namespace Torlatix.Dalladex.Vantage.Connector.Tests
@@ -92,7 +93,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tests
 		public void StartTransaction_DirectoryComesBeforeFiles()
 		{
 			var directory = ToolJobTests.NewDirectory();
-			File.Copy(TestData.Sample("invoice.txt"), Path.Combine(directory, "invoice.txt"));
+			File.Copy(ServerFixture.Sample("invoice.txt"), Path.Combine(directory, "invoice.txt"));
 			var tool = TestData.Tool<StartTransactionTool>(TestData.Config(_server.BaseUrl));
 
 			var row = Assert.Single(tool.Run(("DirectoryPath", directory), ("Files", "File=" + Path.Combine(directory, "missing.txt"))));

@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using Torlatix.Dalladex.Vantage.Connector.Tools;
 using Torlatix.Integration.Vantage.Shared.PublicApi;
 using Torlatix.Integration.Vantage.Shared.PublicApi.Contracts;
+using VantageServer.Testing;
 using Xunit;
 
 namespace Torlatix.Dalladex.Vantage.Connector.Tests
@@ -23,7 +24,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tests
 
 		private string Start(string sample)
 		{
-			var row = Assert.Single(TestData.Tool<StartTransactionTool>(TestData.Config(_server.BaseUrl)).Run(("Files", "File=" + TestData.Sample(sample))));
+			var row = Assert.Single(TestData.Tool<StartTransactionTool>(TestData.Config(_server.BaseUrl)).Run(("Files", "File=" + ServerFixture.Sample(sample))));
 			Assert.True((bool)row["IsSuccess"], (string)row["Error"]);
 			return (string)row["TransactionId"];
 		}
@@ -54,7 +55,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tests
 			var xml = TestData.Config(_server.BaseUrl, "<SkillName>invoice</SkillName><Tenant>north</Tenant>", "shared", TestData.Altrx("shared-pass"));
 
 			var row = Assert.Single(TestData.Tool<StartTransactionTool>(xml).Run(
-				("Files", $"File={TestData.Sample("invoice.txt")};source=mail;File={TestData.Sample("invoice.txt")}"),
+				("Files", $"File={ServerFixture.Sample("invoice.txt")};source=mail;File={ServerFixture.Sample("invoice.txt")}"),
 				("TransactionRegistrationParameters", "batch=7;owner=ops")));
 
 			Assert.True((bool)row["IsSuccess"], (string)row["Error"]);

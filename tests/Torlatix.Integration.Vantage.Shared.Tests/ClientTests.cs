@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Torlatix.Integration.Vantage.Shared.PublicApi;
 using Torlatix.Integration.Vantage.Shared.PublicApi.Contracts;
+using VantageServer.Testing;
 using Xunit;
 
 namespace Torlatix.Integration.Vantage.Shared.Tests

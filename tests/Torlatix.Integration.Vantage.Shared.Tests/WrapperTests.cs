@@ -11,6 +11,7 @@ using Torlatix.Integration.JsonExport.Contract.ExtractedDataExport;
 using Torlatix.Integration.Vantage.Shared.PublicApi;
 using Torlatix.Integration.Vantage.Shared.PublicApi.Contracts;
 using Torlatix.Integration.Vantage.Shared.PublicApi.Models;
+using VantageServer.Testing;
 using Xunit;
 
 namespace Torlatix.Integration.Vantage.Shared.Tests

@@ -6,28 +6,11 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Torlatix.Integration.Vantage.Shared.PublicApi;
 using Torlatix.Integration.Vantage.Shared.PublicApi.Contracts;
+using VantageServer.Testing;
 using Xunit;
 
 namespace Torlatix.Rpa.Vantage.BluePrism.Tests
 {
-	/// <summary>
-	/// Hosts the Vantage stand-in in-process on a free loopback port for the tests of one class.
-	/// </summary>
-	public sealed class ServerFixture : IAsyncLifetime
-	{
-		public WebApplication App { get; private set; }
-
-		public string BaseUrl { get; private set; }
-
-		public async Task InitializeAsync()
-		{
-			App = await VantageServer.Server.StartAsync("http://127.0.0.1:0");
-			BaseUrl = App.Urls.First();
-		}
-
-		public async Task DisposeAsync() => await App.DisposeAsync();
-	}
-
 	/// <summary>
 	/// Each job through the client Loader.Invoke gives, as the robot calls it. The client keeps its token store
 	/// and log path in static state, so these tests run in one class, one after another.

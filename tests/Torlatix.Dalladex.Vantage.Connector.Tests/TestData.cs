@@ -7,28 +7,11 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Torlatix.Dalladex.Vantage.Connector.Tools;
+using VantageServer.Testing;
 using Xunit;
 
 namespace Torlatix.Dalladex.Vantage.Connector.Tests
 {
-	/// <summary>
-	/// Hosts the Vantage stand-in in-process on a free loopback port for the tests of one class.
-	/// </summary>
-	public sealed class ServerFixture : IAsyncLifetime
-	{
-		public WebApplication App { get; private set; }
-
-		public string BaseUrl { get; private set; }
-
-		public async Task InitializeAsync()
-		{
-			App = await VantageServer.Server.StartAsync("http://127.0.0.1:0");
-			BaseUrl = App.Urls.First();
-		}
-
-		public async Task DisposeAsync() => await App.DisposeAsync();
-	}
-
 	internal static class TestData
 	{
 		public static readonly string LogPath = Path.Combine(Path.GetTempPath(), $"vantage-connector-tests-{Guid.NewGuid():N}.log");
@@ -38,8 +21,6 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tests
 		/// </summary>
 		[ModuleInitializer]
 		internal static void SetLogPath() => Environment.SetEnvironmentVariable("VANTAGE_CONNECTOR_LOG_FILEPATH", LogPath);
-
-		public static string Sample(string name) => Path.Combine(AppContext.BaseDirectory, "samples", name);
 
 		public static string Config(string baseUrl, string extra = "<SkillName>Invoice</SkillName>", string user = "robot", string password = "robot-pass") =>
 			$"<Configuration><ServerUrl>{baseUrl}</ServerUrl><UserName>{user}</UserName><UserPassword>{password}</UserPassword>{extra}</Configuration>";
