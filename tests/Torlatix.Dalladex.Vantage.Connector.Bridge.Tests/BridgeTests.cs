@@ -74,7 +74,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Bridge.Tests
 
 			var bridge = new ToolBridge(_engine);
 			Assert.True(bridge.Init<StartTransactionTool>(Config("<SkillName>Invoice</SkillName>")));
-			Assert.True(bridge.PushRecord(Record("Files", "File=" + Path.Combine(AppContext.BaseDirectory, "samples", "invoice.txt"))));
+			Assert.True(bridge.PushRecord(Record("Files", "File=" + ServerFixture.Sample("invoice.txt"))));
 			bridge.Close();
 
 			Assert.Empty(_engine.Messages);

@@ -28,8 +28,6 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Tests
 			return client;
 		}
 
-		private static string Sample(string name) => Path.Combine(AppContext.BaseDirectory, "samples", name);
-
 		internal static DataTable Files(params string[] samples)
 		{
 			var table = new DataTable();
@@ -41,7 +39,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Tests
 			parameters.Columns.Add("Value", typeof(string));
 			parameters.Rows.Add("Origin", "test");
 			foreach (var sample in samples)
-				table.Rows.Add(Sample(sample), DBNull.Value, parameters.Copy());
+				table.Rows.Add(ServerFixture.Sample(sample), DBNull.Value, parameters.Copy());
 			return table;
 		}
 
