@@ -14,6 +14,19 @@ namespace Example
 	{
 		private static int Main(string[] args)
 		{
+			try
+			{
+				return Run(args);
+			}
+			catch (Exception ex)
+			{
+				Console.Error.WriteLine(ex.Message);
+				return 1;
+			}
+		}
+
+		private static int Run(string[] args)
+		{
 			string Arg(int i, string fallback) => args.Length > i ? args[i] : fallback;
 			var server = Arg(0, "http://127.0.0.1:5080");
 			var user = Arg(1, "robot");
@@ -64,7 +77,7 @@ namespace Example
 				}
 
 			client.DeleteTransaction(transactionId);
-			Console.WriteLine($"Deleted transaction {transactionId}; log: {logFile}");
+			Console.WriteLine($"Deleted transaction {transactionId}; log: {Path.ChangeExtension(logFile, null)}{DateTime.Now:yyyyMMdd}.log");
 			return 0;
 		}
 	}

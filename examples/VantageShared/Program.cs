@@ -5,8 +5,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Torlatix.Integration.JsonExport.Contract.ExtractedDataExport;
 using Torlatix.Integration.Vantage.Shared.PublicApi;
+using Torlatix.Integration.Vantage.Shared.PublicApi.Contracts;
 using Torlatix.Integration.Vantage.Shared.PublicApi.Models;
 
 string Arg(int index, string fallback) => args.Length > index ? args[index] : fallback;
@@ -15,15 +17,16 @@ var skillId = Arg(3, "invoice");
 var file = Arg(4, Path.Combine("stubs", "VantageServer", "samples", "invoice.txt"));
 
 using var wrapper = new PublicApiWrapper(url, Arg(1, "robot"), Arg(2, "robot-pass"), null, false);
-var skill = await wrapper.SkillGetAsync(skillId);
+SkillDto skill;
 ExtractedDataExportResult result;
 try
 {
+	skill = await wrapper.SkillGetAsync(skillId);
 	result = await wrapper.DoProcess(skillId, file, 60, 0.5);
 }
-catch (ApiWrapperException ex)
+catch (Exception ex) when (ex is ApiWrapperException || ex is ApiException)
 {
-	Console.Error.WriteLine(ex.Message);
+	Console.Error.WriteLine(Regex.Replace(ex.Message, @"\s*\n\s*", " "));
 	return 1;
 }
 Console.WriteLine($"Server {url}, skill {skill.Id} ({skill.Name}), file {file}: transaction {result?.Transaction.Id}");
