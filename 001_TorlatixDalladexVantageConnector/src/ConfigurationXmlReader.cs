@@ -17,8 +17,8 @@ namespace Torlatix.Dalladex.Vantage.Connector
 		{
 			var xmlNodes = xmlNode.ChildNodes;
 			// ToDictionary throws on a repeated child element name, so each setting may appear
-			// once. Text nodes and comments also become entries.
-			_data = Enumerable.Range(0, xmlNodes.Count).Select(i => xmlNodes[i]).Select(x => (Key: x.Name, Value: x.InnerText)).ToDictionary(x => x.Key, x => x.Value);
+			// once. Text nodes and comments are skipped.
+			_data = Enumerable.Range(0, xmlNodes.Count).Select(i => xmlNodes[i]).Where(x => x.NodeType == XmlNodeType.Element).Select(x => (Key: x.Name, Value: x.InnerText)).ToDictionary(x => x.Key, x => x.Value);
 			// An element with no child elements starts the reader in the failed state, so every
 			// later Read call returns empty.
 			if (!_data.Keys.Any())
@@ -49,7 +49,11 @@ namespace Torlatix.Dalladex.Vantage.Connector
 				return value;
 			}
 
-			AddError($"The value ('{strValue}') of parameter {name} is invalid, expected it has format of system guid!");
+			if (strValue.Length != 0)
+			{
+				AddError($"The value ('{strValue}') of parameter {name} is invalid, expected it has format of system guid!");
+			}
+
 			return Guid.Empty;
 		}
 
@@ -61,7 +65,11 @@ namespace Torlatix.Dalladex.Vantage.Connector
 				return value;
 			}
 
-			AddError($"The value ('{strValue}') of parameter {name} is invalid, expected it has format of boolean type!");
+			if (strValue.Length != 0)
+			{
+				AddError($"The value ('{strValue}') of parameter {name} is invalid, expected it has format of boolean type!");
+			}
+
 			return false;
 		}
 
@@ -86,7 +94,11 @@ namespace Torlatix.Dalladex.Vantage.Connector
 				return value;
 			}
 
-			AddError($"The value ('{strValue}') of parameter {name} is invalid, expected it has format of URI!");
+			if (strValue.Length != 0)
+			{
+				AddError($"The value ('{strValue}') of parameter {name} is invalid, expected it has format of URI!");
+			}
+
 			return null;
 		}
 

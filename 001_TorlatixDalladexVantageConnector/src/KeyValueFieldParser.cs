@@ -96,14 +96,15 @@ namespace Torlatix.Dalladex.Vantage.Connector
 
 		public IEnumerable<(string Key, string Value)> ParseParameterList(string str)
 		{
-			return str.Split(';').Select(ParseParameter);
+			// Empty segments, such as after a trailing ';', are skipped.
+			return str.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(ParseParameter);
 		}
 
 		private (string Key, string Value) ParseParameter(string str)
 		{
-			// A segment holding more than one '=' keeps only its key and gets an empty value, as
-			// does a segment with no '='.
-			var vals = str.Split('=').Select(x => x.Trim()).ToArray();
+			// Only the first '=' splits, so a value may hold '='; a segment with no '=' gets an
+			// empty value.
+			var vals = str.Split(new[] { '=' }, 2).Select(x => x.Trim()).ToArray();
 			if (vals.Length == 2)
 			{
 				return (vals[0], vals[1]);

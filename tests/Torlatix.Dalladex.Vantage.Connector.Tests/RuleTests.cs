@@ -60,7 +60,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tests
 			Assert.Equal(new Dictionary<string, string> { { "k", "v" }, { "n", "2" } }, files[0].FileParams);
 			Assert.Empty(files[1].FileParams);
 			Assert.Empty(parser.ParseFileParams("k=v;n=2"));
-			Assert.Equal(new[] { ("a", "1"), ("b", ""), ("c", "") }, parser.ParseParameterList("a = 1;b;c=d=e"));
+			Assert.Equal(new[] { ("a", "1"), ("b", ""), ("c", "d=e") }, parser.ParseParameterList("a = 1;b;c=d=e"));
 		}
 
 		[Theory]
@@ -87,6 +87,16 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tests
 			var row = Assert.Single(tool.Run(("DirectoryPath", emptyDirectory ? ToolJobTests.NewDirectory() : null), ("Files", files)));
 
 			Assert.Equal((false, "Input files collection is missing/empty."), (row["IsSuccess"], row["Error"]));
+		}
+
+		[Fact]
+		public void StartTransaction_UnknownSkillGivesErrorRecord()
+		{
+			var tool = TestData.Tool<StartTransactionTool>(TestData.Config(_server.BaseUrl, "<SkillName>NoSuch</SkillName>"));
+
+			var row = Assert.Single(tool.Run(("Files", "File=" + ServerFixture.Sample("invoice.txt"))));
+
+			Assert.Equal((false, "Skill 'NoSuch' is not found."), (row["IsSuccess"], row["Error"]));
 		}
 
 		[Fact]

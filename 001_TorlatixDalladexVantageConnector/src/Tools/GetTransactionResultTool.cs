@@ -54,7 +54,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
 
 					foreach (var exportFile in document.ResultFiles)
 					{
-						var file = api.CallAsync(client => client.ApiPublicapiV1TransactionsFilesDownloadAsync(transaction.Id, exportFile.FileId, cts.Token)).AsSync();
+						using var file = api.CallAsync(client => client.ApiPublicapiV1TransactionsFilesDownloadAsync(transaction.Id, exportFile.FileId, cts.Token)).AsSync();
 						// Results are laid out as OutputPath/transactionId/documentId/fileName.
 						var processingResultDir = Path.Combine(input.OutputPath, transaction.Id.ToString(), document.Id.ToString());
 						Directory.CreateDirectory(processingResultDir);

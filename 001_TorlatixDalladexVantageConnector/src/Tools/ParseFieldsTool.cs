@@ -15,9 +15,9 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
 		{
 			Code.NotNullNorEmpty(input?.FilePath, nameof(input.FilePath));
 
-			// Opens the file for reading and writing, so a file that is read-only or locked
-			// elsewhere fails with an exception, not an error record.
-			using (var fs = new FileStream(input.FilePath, FileMode.Open))
+			// Opens the file for reading only; a file locked elsewhere fails with an exception, not
+			// an error record.
+			using (var fs = new FileStream(input.FilePath, FileMode.Open, FileAccess.Read))
 			{
 				ExtractedDataExportResult extractedData = null;
 				try

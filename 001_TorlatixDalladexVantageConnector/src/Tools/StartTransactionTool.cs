@@ -42,8 +42,13 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
                 // failure surfaces before local files are opened.
                 var skillCollection = publicApi.Call(api => api.ApiPublicapiV1SkillsGetAsync(cts.Token).AsSync());
                 // The skill name is matched case-insensitively and the first match wins; with no
-                // match targetSkill stays null.
+                // match the tool emits an error record.
                 var targetSkill = skillCollection.FirstOrDefault(x => string.Equals(x.Name, Configuration.SkillName, StringComparison.OrdinalIgnoreCase));
+                if (targetSkill == null)
+                {
+                    yield return new StartTransactionOutputRecord($"Skill '{Configuration.SkillName}' is not found.");
+                    yield break;
+                }
 
                 var files = new InputFile[0];
                 if (!input.DirectoryPath.IsNullOrEmpty())
