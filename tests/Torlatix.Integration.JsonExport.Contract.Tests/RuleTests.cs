@@ -190,5 +190,23 @@ namespace Torlatix.Integration.JsonExport.Contract.Tests
 			var migratedLine = Assert.Single(result.Root.Fields["Lines"]).ObjectValue;
 			Assert.False(migratedLine.Fields.ContainsKey("Amount"));
 		}
+
+		[Fact]
+		public void Migrator_ReportsDataOfObjectsNotReachedFromRoot()
+		{
+			var definition = Invoice();
+			definition.SetReadOnly();
+			var data = new ExtractedData(definition) { Root = new ExtractedObject(definition.Root) };
+			Value(data.Root, "Number", "1");
+			var orphan = new ExtractedObject(definition.Concepts["LineItem"]);
+			var lost = Value(orphan, "Description", "Pens");
+			data.ExtractedObjects.Add(orphan);
+
+			var migrator = new DataMigrator(definition, data);
+			var result = migrator.Migrate();
+
+			Assert.Equal(lost, Assert.Single(migrator.DiscardedFields));
+			Assert.Equal("1", result.Root.Fields.Single["Number"].StringValue);
+		}
 	}
 }

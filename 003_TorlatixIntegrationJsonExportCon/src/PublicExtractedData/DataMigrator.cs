@@ -41,22 +41,22 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 			Code.BugIf(Target.Root == null, "Failed to migrate root object.");
 
 			// find and discard data which is not available by path from root object
-			if (_discardedFields != null)
+			foreach (var sourceExtractedObject in Source.ExtractedObjects)
 			{
-				foreach (var sourceExtractedObject in Source.ExtractedObjects)
+				// Objects never reached, or reached without a target and not already lifted into a
+				// cluster, lost all their data, so their fields are reported.
+				if (!_objectMigrationMap.TryGetValue(sourceExtractedObject.Id, out var migration) ||
+				    migration.Target == null && !migration.IsDiscarded)
 				{
-					// Objects that got a migration entry but no target and were not already lifted
-					// into a cluster lost all their data, so their fields are reported.
-					if (_objectMigrationMap.TryGetValue(sourceExtractedObject.Id, out var migration) &&
-					    migration.Target == null && !migration.IsDiscarded)
+					foreach (var fieldList in sourceExtractedObject.Fields)
 					{
-						foreach (var fieldList in sourceExtractedObject.Fields)
-						{
-							DiscardFieldList(fieldList);
-						}
+						DiscardFieldList(fieldList);
 					}
 				}
+			}
 
+			if (_discardedFields != null)
+			{
 				// Field lists created by GetOrCreate may have stayed empty after discards.
 				Target.RemoveEmptyFields();
 			}

@@ -143,10 +143,10 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		/// <param name="value">The extracted field to add to the list.</param>
 		public void Add(ExtractedField value)
 		{
-			CheckNewValue(value);
-			// CheckNewValue runs first and may already register the object value and assign an id
-			// before the repeat check rejects the add; linking comes last.
+			// The repeat check runs first, so a rejected add neither registers the object value nor
+			// assigns an id; linking comes last.
 			CheckRepeatedField();
+			CheckNewValue(value);
 
 			_list.Add(value);
 			value.ExtractedFieldList = this;
@@ -229,8 +229,8 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		/// <param name="value">The extracted field for insertation.</param>
 		public void Insert(int index, ExtractedField value)
 		{
-			CheckNewValue(value);
 			CheckRepeatedField();
+			CheckNewValue(value);
 
 			_list.Insert(index, value);
 			value.ExtractedFieldList = this;

@@ -184,10 +184,10 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData.JSON
         }
 
         /// <summary>
-        /// Unlike JObject.TryGetValue, a missing property throws with the object's path instead of
+        /// Unlike JObject.GetValue, a missing property throws with the object's path instead of
         /// returning null.
         /// </summary>
-        public static JToken GetValue(this JObject jobject, string propertyName)
+        public static JToken GetRequiredValue(this JObject jobject, string propertyName)
         {
             if (!jobject.TryGetValue(propertyName, out var result))
                 ThrowMissingPropertyException(jobject, propertyName);
