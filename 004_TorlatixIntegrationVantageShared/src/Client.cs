@@ -978,12 +978,19 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
             }
         }
 
+        /// <summary>
+        /// This overload deletes the transaction with no cancellation token.
+        /// </summary>
+        public virtual global::System.Threading.Tasks.Task ApiPublicapiV1TransactionsDeleteAsync(System.Guid transactionId)
+        {
+            return ApiPublicapiV1TransactionsDeleteAsync(transactionId, global::System.Threading.CancellationToken.None);
+        }
+
         /// <summary>Deletes the transaction. </summary>
         /// <param name="transactionId">Transaction identifier</param>
         /// <exception cref="Torlatix.Integration.Vantage.Shared.PublicApi.Contracts.ApiException">A server side error occurred.</exception>
-        public virtual async global::System.Threading.Tasks.Task ApiPublicapiV1TransactionsDeleteAsync(System.Guid transactionId)
+        public virtual async global::System.Threading.Tasks.Task ApiPublicapiV1TransactionsDeleteAsync(System.Guid transactionId, global::System.Threading.CancellationToken cancellationToken)
         {
-            var cancellationToken = global::System.Threading.CancellationToken.None;
             var url_ = new System.Text.StringBuilder();
             url_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "")
                 .Append("/api/publicapi/v1/transactions/{transactionId}");

@@ -18,9 +18,9 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
             {
                 return base.ReadJson(reader, objectType, existingValue, serializer);
             }
-            catch (JsonSerializationException) when (Enum.GetNames(objectType).Contains(Unknown))
+            catch (JsonSerializationException) when (Enum.GetNames(Nullable.GetUnderlyingType(objectType) ?? objectType).Contains(Unknown))
             {
-                return Enum.Parse(objectType, Unknown);
+                return Enum.Parse(Nullable.GetUnderlyingType(objectType) ?? objectType, Unknown);
             }
         }
     }

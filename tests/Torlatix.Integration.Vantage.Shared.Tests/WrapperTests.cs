@@ -132,6 +132,7 @@ namespace Torlatix.Integration.Vantage.Shared.Tests
 
 			Assert.Equal(TransactionStatus.Unknown, dto.Status);
 			Assert.Equal(TransactionStatus.Failed, JsonConvert.DeserializeObject<TransactionDto>("{\"status\":\"Failed\"}").Status);
+			Assert.Equal(TransactionStatus.Unknown, JsonConvert.DeserializeObject<TransactionStatus?>("\"Archived\"", new FallbackStringEnumConverter()));
 			Assert.Throws<JsonSerializationException>(() => JsonConvert.DeserializeObject<DayOfWeek>("\"Someday\"", new FallbackStringEnumConverter()));
 		}
 
