@@ -124,8 +124,8 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 
         private static void Debug(string txt)
         {
-            // Uses the 12-hour "hh" format without an AM/PM marker.
-            File.AppendAllText(_tempLogFilePath, $"{DateTime.Now:yyyy-MM-dd hh:mm:ss} {txt}\r\n");
+            // Uses the 24-hour "HH" format, so the order of entries is plain.
+            File.AppendAllText(_tempLogFilePath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {txt}\r\n");
         }
 
         #endregion

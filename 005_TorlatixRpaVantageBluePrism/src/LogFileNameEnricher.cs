@@ -31,8 +31,10 @@ namespace Torlatix.Rpa.Vantage.BluePrism
                     return;
                 }
 
-                _needUpdateProperty = true;
+                // The path is set before the flag, so an enricher that sees the flag reads the new
+                // path.
                 _filePath = value;
+                _needUpdateProperty = true;
             }
         }
 

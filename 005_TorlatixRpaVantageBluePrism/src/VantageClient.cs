@@ -81,10 +81,10 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 		private const string _noOcrTxtWarning = "TXT export was not configured in the TORLATIX Vantage skill settings. Please enable TXT export in the skill that you have selected. (Note: TXT export is only available for OCR or Processing Skills)";
 
 		/// <summary>
-		/// This field is static, so every instance shares one store. Each constructor call replaces
-		/// it, and the store from the most recently built client is used by all of them.
+		/// Each client keeps the store it was built with, so clients with other credentials never
+		/// share a token.
 		/// </summary>
-		private static ITokenStore<string> _tokenStore;
+		private readonly ITokenStore<string> _tokenStore;
 		private readonly Logger _logger;
 
 		private PublicApiSettings _settings;
@@ -179,7 +179,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 				{
 					using (var api = CreateApiClient())
 					{
-						api.Call(x => x.ApiPublicapiV1TransactionsDeleteAsync(Guid.Parse(transactionId)).AsSync());
+						api.Call(x => x.ApiPublicapiV1TransactionsDeleteAsync(Guid.Parse(transactionId), cts.Token).AsSync());
 					}
 				}
 			});

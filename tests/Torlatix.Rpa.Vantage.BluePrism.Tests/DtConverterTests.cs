@@ -30,6 +30,19 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Tests
 			Assert.Null(back[1].FileRegistrationParameters);
 		}
 
+		public class Tagged : BpDto
+		{
+			public string[] Tags { get; set; }
+		}
+
+		[Fact]
+		public void ScalarCollection_RoundTrips()
+		{
+			var table = new[] { new Tagged { Tags = new[] { "a", "b" } } }.ToDataTable();
+
+			Assert.Equal(new[] { "a", "b" }, table.ToDto<Tagged>().Single().Tags);
+		}
+
 		[Fact]
 		public void ToDto_RejectsAMissingColumn()
 		{

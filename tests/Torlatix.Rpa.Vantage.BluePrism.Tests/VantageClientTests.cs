@@ -12,8 +12,8 @@ using Xunit;
 namespace Torlatix.Rpa.Vantage.BluePrism.Tests
 {
 	/// <summary>
-	/// Each job through the client Loader.Invoke gives, as the robot calls it. The client keeps its token store
-	/// and log path in static state, so these tests run in one class, one after another.
+	/// Each job through the client Loader.Invoke gives, as the robot calls it. The client keeps its log path
+	/// in static state, so these tests run in one class, one after another.
 	/// </summary>
 	public class VantageClientTests : IClassFixture<ServerFixture>
 	{
@@ -173,6 +173,8 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Tests
 		public void AWrongPassword_IsAnAuthorizationError()
 		{
 			using var client = Client("wrong");
+			using var other = Client();
+			other.GetSkills();
 			var error = Assert.Throws<InvalidOperationException>(() => client.GetSkills());
 			Assert.StartsWith("Authorization failed", error.Message);
 		}

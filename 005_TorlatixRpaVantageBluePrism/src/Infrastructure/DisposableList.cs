@@ -47,7 +47,15 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Infrastructure
 				return null;
 			}
 			var result = new DisposableList<TElement>();
-			result.AddRange(disposables);
+			try
+			{
+				result.AddRange(disposables);
+			} catch
+			{
+				// Elements made before a failing one are disposed, not abandoned.
+				result.Dispose();
+				throw;
+			}
 			return result;
 		}
 	}

@@ -302,7 +302,8 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Infrastructure
 			}
 			if(IsSupportedType(type))
 			{
-				return ToSingleColumnDataTable(data, type, memberPath);
+				// The column takes the property name, the last segment of the member path.
+				return ToSingleColumnDataTable(data, type, memberPath.Substring(memberPath.LastIndexOf('/') + 1));
 			}
 			if(!IsDto(type))
 			{
@@ -366,8 +367,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Infrastructure
 			System.Collections.IEnumerable data, Type columnType, string columnName)
 		{
 			var table = new DataTable();
-			// Column is named by the member path, while DeserializeSingleColumn expects the
-			// property name.
+			// Column is named after the property, the name DeserializeSingleColumn expects.
 			table.Columns.Add(columnName, columnType);
 			foreach(var value in data)
 			{
