@@ -148,6 +148,7 @@ namespace Torlatix.Vantage.Setup.UI
                   NativeWindow owner = new NativeWindow();
                   owner.AssignHandle(new WindowInteropHelper(this.Frame).Handle);
                   result = MessageBox.Show(owner, message, caption, buttons);
+                  owner.ReleaseHandle();
               }
             ));
             return result;

@@ -118,6 +118,8 @@ namespace Torlatix.Vantage.Setup.UI
         private void App_CacheAcquireComplete(object sender, CacheAcquireCompleteEventArgs e)
         {
             Model.OnCacheAcquireComplete(e);
+            // Acquisition is over, so the verify events that follow may take over the stage.
+            this.Dispatcher.Invoke(new Action(() => this.CurrentStage = InstallStage.Starting));
         }
 
         private void App_CacheVerifyBegin(object sender, CacheVerifyBeginEventArgs e)

@@ -16,10 +16,22 @@ namespace Torlatix.Vantage.Setup.UI
         /// </summary>
         public DetectPage()
         {
-            // Handlers are attached in Loaded and never detached, so a second load adds a second
-            // set and every event is then handled twice.
+            // Handlers are attached in Loaded and detached in Unloaded, so each load has one set.
             this.Loaded += DetectPage_Loaded;
-            this.Unloaded += (sender, e) => { this.Log(LogLevel.Verbose, "Unloaded"); };
+            this.Unloaded += (sender, e) =>
+            {
+                this.Log(LogLevel.Verbose, "Unloaded");
+                App.DetectBegin -= App_DetectBegin;
+                App.DetectPackageBegin -= App_DetectPackageBegin;
+                App.DetectMsiFeature -= App_DetectMsiFeature;
+                App.DetectPackageComplete -= App_DetectPackageComplete;
+                App.DetectComplete -= App_DetectComplete;
+                App.DetectUpdateBegin -= App_DetectUpdateBegin;
+                App.DetectUpdate -= App_DetectUpdate;
+                App.DetectUpdateComplete -= App_DetectUpdateComplete;
+                App.DetectRelatedBundle -= App_DetectRelatedBundle;
+                App.DetectRelatedMsiPackage -= App_DetectRelatedMsiPackage;
+            };
 
             InitializeComponent();
         }

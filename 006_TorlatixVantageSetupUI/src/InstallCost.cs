@@ -29,17 +29,17 @@ namespace Torlatix.Vantage.Setup.UI {
 
             DriveInfo[] driveInfo = DriveInfo.GetDrives();
             foreach (DriveInfo d in driveInfo) {
-                // Drive names are matched by exact string against the path roots, for example
+                // Drive names are matched against the path roots, ignoring case, for example
                 // "C:\". If no drive matches, the field stays null and planning for it throws.
-                if (d.Name.Equals(windowsDriveName)) {
+                if (d.Name.Equals(windowsDriveName, StringComparison.OrdinalIgnoreCase)) {
                     windowsDrive = d;
                     drives.Add(windowsDrive, 0);
                 }
-                if (d.Name.Equals(installDriveName)) {
+                if (d.Name.Equals(installDriveName, StringComparison.OrdinalIgnoreCase)) {
                     installDrive = d;
                     // Adding the same drive twice would throw, so a shared drive has one entry
                     // that carries every package.
-                    if (!installDriveName.Equals(windowsDriveName)) {
+                    if (!installDriveName.Equals(windowsDriveName, StringComparison.OrdinalIgnoreCase)) {
                         drives.Add(installDrive, 0);
                     }
                 }

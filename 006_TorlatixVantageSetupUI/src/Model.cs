@@ -301,7 +301,7 @@ namespace Torlatix.Vantage.Setup.UI
         /// The order matters here. LaunchConditions sees the action that was launched, before it is
         /// reset to Install, and the command-line values are applied before defaults fill in an
         /// empty Location. A UserMessageException only records the message, while any other
-        /// exception also shows a message box.
+        /// exception also shows a message box unless the run is silent or embedded.
         /// </summary>
         public void OnDetectComplete()
         {
@@ -340,7 +340,8 @@ namespace Torlatix.Vantage.Setup.UI
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Unhandled exception: " + ex.Message);
+                if (!IsSilentMode)
+                    MessageBox.Show("Unhandled exception: " + ex.Message);
                 ErrorMessage = ex.Message;
             }
         }
@@ -454,8 +455,8 @@ namespace Torlatix.Vantage.Setup.UI
         #region Plan 
         /// <summary>
         /// A failure to set package state only shows a message, and planning goes on. InstallCost
-        /// is left unset on uninstall, so OnPlanPackageComplete relies on no install-type actions
-        /// being planned then.
+        /// is left unset on uninstall or when it cannot be built, and OnPlanPackageComplete then
+        /// skips the disk-space plan.
         /// </summary>
         public void OnPlanBegin()
         {
@@ -535,7 +536,7 @@ namespace Torlatix.Vantage.Setup.UI
                 case ActionState.Repair:
                 case ActionState.MajorUpgrade:
                 case ActionState.MinorUpgrade:
-                    InstallCost.PlanDiskSpaceForPackage(e.PackageId);
+                    InstallCost?.PlanDiskSpaceForPackage(e.PackageId);
                     break;
             }
         }

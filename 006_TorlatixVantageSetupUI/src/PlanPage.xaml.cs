@@ -18,6 +18,12 @@ namespace Torlatix.Vantage.Setup.UI
             this.Unloaded += (sender, e) =>
             {
                 this.Log(LogLevel.Verbose, "Unloaded");
+                App.PlanBegin -= App_PlanBegin;
+                App.PlanPackageBegin -= App_PlanPackageBegin;
+                App.PlanMsiFeature -= App_PlanMsiFeature;
+                App.PlanPackageComplete -= App_PlanPackageComplete;
+                App.PlanComplete -= App_PlanComplete;
+                App.PlanRelatedBundle -= App_PlanRelatedBundle;
             };
             InitializeComponent();
         }

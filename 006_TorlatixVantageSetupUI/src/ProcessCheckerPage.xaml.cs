@@ -134,16 +134,30 @@ namespace Torlatix.Vantage.Setup.UI
                 }
                 else
                 {
-                    // On failure only Next is enabled again; the continuation may run off the UI
-                    // thread, hence the Invoke.
-                    Dispatcher.Invoke(() => NextButton.IsEnabled = true);
+                    // On failure both buttons are enabled and polling resumes; the continuation may
+                    // run off the UI thread, hence the Invoke.
+                    Dispatcher.Invoke(() =>
+                    {
+                        NextButton.IsEnabled = true;
+                        CancelButton.IsEnabled = true;
+                        timer.Start();
+                    });
                 }
             });
         }
 
+        /// <summary>
+        /// Polling stops while the cancel runs, so a tick cannot move the page on behind the
+        /// confirmation; it resumes when the user chooses to stay.
+        /// </summary>
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
+            timer.Stop();
             Model.PageExit(this, UiStateProcessor.PageExit.Cancel);
+            if (!Model.IsCancelled)
+            {
+                timer.Start();
+            }
         }
     }
 }

@@ -103,9 +103,8 @@ namespace Torlatix.Vantage.Setup.UI
         }
 
         /// <summary>
-        /// Every registration goes into the static Transitions table, so building a second
-        /// UiStateProcessor throws on its duplicate keys. Conditions capture the model passed to
-        /// the first instance.
+        /// Every registration goes into this instance's Transitions table, and its conditions
+        /// capture the model passed to this instance.
         /// </summary>
         private void InitializeTransitions(Model model)
         {
@@ -586,7 +585,7 @@ namespace Torlatix.Vantage.Setup.UI
             }
         };
 
-        private static readonly ConditionExitsTable<State, Tuple<Type, Func<bool>>> Transitions =
+        private readonly ConditionExitsTable<State, Tuple<Type, Func<bool>>> Transitions =
             new ConditionExitsTable<State, Tuple<Type, Func<bool>>>();
     }
 }

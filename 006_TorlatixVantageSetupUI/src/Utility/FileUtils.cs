@@ -22,9 +22,9 @@ namespace Torlatix.Vantage.Setup.UI.Utility
 
         public static String TrimEndFolder(String path, String folder)
         {
-            // Plain suffix match, so a path ending in a longer name such as "MyApp" also matches
-            // "App" and loses its last segment.
-            if (path.EndsWith(folder, StringComparison.InvariantCultureIgnoreCase))
+            // Only a whole last segment matches, so a path ending in a longer name such as "MyApp"
+            // keeps its last segment.
+            if (path.EndsWith(Path.DirectorySeparatorChar + folder, StringComparison.InvariantCultureIgnoreCase))
             {
                 return Path.GetDirectoryName(path);
             }
@@ -33,7 +33,7 @@ namespace Torlatix.Vantage.Setup.UI.Utility
 
         public static String AddEndFolder(String path, String folder)
         {
-            if (path.EndsWith(folder, StringComparison.InvariantCultureIgnoreCase))
+            if (path.EndsWith(Path.DirectorySeparatorChar + folder, StringComparison.InvariantCultureIgnoreCase))
             {
                 return path;
             }

@@ -52,8 +52,15 @@ namespace Torlatix.Vantage.Setup.UI.Utility
                 //Try to stop more brutally
                 foreach (Process p in processes)
                 {
-                    // Kill is called only on processes still present after the polite timeout.
-                    p.Kill();
+                    // Kill is called only on processes still present after the polite timeout; one
+                    // that has exited on its own since then is skipped.
+                    try
+                    {
+                        p.Kill();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
                 }
                 // Gives killed processes a second to exit before the final recount.
                 await Task.Delay(1000);

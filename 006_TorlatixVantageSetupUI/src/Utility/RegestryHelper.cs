@@ -49,8 +49,10 @@ namespace Torlatix.Vantage.Setup.UI.Utility
             foreach (String subKeyPath in keys.Skip(1))
             {
                 // Subkeys open read-only; a missing subkey yields an empty string rather than an
-                // error.
+                // error. Each parent key is closed once its subkey has been opened.
+                RegistryKey parent = key;
                 key = key.OpenSubKey(subKeyPath);
+                parent.Dispose();
                 if (key == null)
                 {
                     return "";
@@ -58,7 +60,9 @@ namespace Torlatix.Vantage.Setup.UI.Utility
             }
 
             // The value must be a string; other registry types make this cast throw.
-            String ret = (String)key.GetValue(regValue);
+            object value = key.GetValue(regValue);
+            key.Dispose();
+            String ret = (String)value;
             if (ret == null)
             {
                 return "";
