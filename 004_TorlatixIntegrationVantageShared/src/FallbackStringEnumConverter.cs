@@ -14,13 +14,15 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            // A nullable enum falls back to its underlying enum's Unknown.
+            var enumType = Nullable.GetUnderlyingType(objectType) ?? objectType;
             try
             {
                 return base.ReadJson(reader, objectType, existingValue, serializer);
             }
-            catch (JsonSerializationException) when (Enum.GetNames(Nullable.GetUnderlyingType(objectType) ?? objectType).Contains(Unknown))
+            catch (JsonSerializationException) when (Enum.GetNames(enumType).Contains(Unknown))
             {
-                return Enum.Parse(Nullable.GetUnderlyingType(objectType) ?? objectType, Unknown);
+                return Enum.Parse(enumType, Unknown);
             }
         }
     }
