@@ -63,7 +63,7 @@ namespace Torlatix.Vantage.Setup.UI {
             System.Text.StringBuilder sb = new System.Text.StringBuilder(Resource.ResourceManager.GetString(strId, resourceCulture));
             foreach (string param in GetFormattedParams(sb.ToString()))
             {
-                string val = GetResourceParameterValue((string)param);
+                string val = GetResourceParameterValue(param);
                 if (val != null)
                 {
                     sb.Replace("{" + param + "}", val);

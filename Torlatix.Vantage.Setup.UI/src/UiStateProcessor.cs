@@ -150,7 +150,7 @@ namespace Torlatix.Vantage.Setup.UI
                         typeof(ErrorPage),
                         () => !model.IsSilentMode),
                     new Tuple<Type, Func<bool>>(
-                        (Type)null,
+                        null,
                         null)
                 });
 
@@ -504,7 +504,7 @@ namespace Torlatix.Vantage.Setup.UI
         /// </summary>
         private void initNullPage()
         {
-            AddTransition((Type)null, UiStateProcessor.PageExit.Next, typeof(FirstPage));
+            AddTransition(null, UiStateProcessor.PageExit.Next, typeof(FirstPage));
         }
 
         /// <summary>
