@@ -14,8 +14,7 @@ namespace Torlatix.Vantage.Setup.UI
 
         internal void ToModel(Model model)
         {
-            var location = extractStringValue("InstallFolder", String.Empty);
-            model.Location = location;
+            model.Location = extractStringValue("InstallFolder", String.Empty);
         }
 
         string extractStringValue(string name, string defaultValue)

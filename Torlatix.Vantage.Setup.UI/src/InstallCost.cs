@@ -27,8 +27,7 @@ namespace Torlatix.Vantage.Setup.UI {
                 Path.GetPathRoot(new FileInfo(Environment.SystemDirectory).FullName);
             string installDriveName = Path.GetPathRoot(new FileInfo(installFolder).FullName);
 
-            DriveInfo[] driveInfo = DriveInfo.GetDrives();
-            foreach (DriveInfo d in driveInfo) {
+            foreach (DriveInfo d in DriveInfo.GetDrives()) {
                 // Drive names are matched against the path roots, ignoring case, for example
                 // "C:\". If no drive matches, the field stays null and planning for it throws.
                 if (d.Name.Equals(windowsDriveName, StringComparison.OrdinalIgnoreCase)) {

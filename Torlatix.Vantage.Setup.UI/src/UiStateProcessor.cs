@@ -36,8 +36,7 @@ namespace Torlatix.Vantage.Setup.UI
         /// </summary>
         private void AddTransition(Type current, PageExit exit, IEnumerable<Tuple<Type, Func<bool>>> conditions)
         {
-            var stateTransition = new State(current, exit);
-            Transitions.Add(stateTransition, conditions);
+            Transitions.Add(new State(current, exit), conditions);
         }
 
         /// <summary>
@@ -46,8 +45,7 @@ namespace Torlatix.Vantage.Setup.UI
         /// </summary>
         private void AddTransition(Type current, PageExit exit, Type target)
         {
-            var stateTransition = new State(current, exit);
-            Transitions.Add(stateTransition, new Tuple<Type, Func<bool>>(target, null));
+            Transitions.Add(new State(current, exit), new Tuple<Type, Func<bool>>(target, null));
         }
 
         public UiStateProcessor(Model model) {
