@@ -56,29 +56,29 @@ namespace Torlatix.Vantage.Setup.UI
         /// A null page looks up the start entry registered with a null type. A missing key, or a
         /// list where no condition holds, throws instead of staying on the current page.
         /// </summary>
-        public Type Process(object page, UiStateProcessor.PageExit next)
+        public Type Process(object page, UiStateProcessor.PageExit exit)
         {
             var current = page?.GetType();
-            var transitionKey = new State(current, next);
+            var transitionKey = new State(current, exit);
 
-            List<Tuple<Type, Func<bool>>> list;
-            if (!Transitions.TryGetValue(transitionKey, out list))
+            List<Tuple<Type, Func<bool>>> candidates;
+            if (!Transitions.TryGetValue(transitionKey, out candidates))
             {
-                throw new Exception("Invalid page transition: " + current + " -> " + next.ToString());
+                throw new Exception("Invalid page transition: " + current + " -> " + exit.ToString());
             }
 
             // Order matters: a null condition matches at once, so any entry after an unconditional
             // one can never be chosen.
-            foreach (var el in list)
+            foreach (var candidate in candidates)
             {
-                if (el.Item2 == null || el.Item2())
+                if (candidate.Item2 == null || candidate.Item2())
                 {
-                    this.Log(LogLevel.Verbose, "Page transition: " + current + " -> " + next.ToString()+" = "+el.Item1);
-                    return el.Item1;
+                    this.Log(LogLevel.Verbose, "Page transition: " + current + " -> " + exit.ToString()+" = "+candidate.Item1);
+                    return candidate.Item1;
                 }
             }
 
-            throw new Exception("Invalid page transition: " + current + " -> " + next.ToString() + " "+list);
+            throw new Exception("Invalid page transition: " + current + " -> " + exit.ToString() + " "+candidates);
         }
 
         /// <summary>
