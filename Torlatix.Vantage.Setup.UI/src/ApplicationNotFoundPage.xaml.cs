@@ -57,9 +57,9 @@ namespace Torlatix.Vantage.Setup.UI
             this.Log(LogLevel.Verbose, "ContinueButton_Click");
             Model.PageExit(this, UiStateProcessor.PageExit.Next);
         }
-        private void CloseB1utton_Click(object sender, RoutedEventArgs e)
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
-            this.Log(LogLevel.Verbose, "CloseB1utton_Click");
+            this.Log(LogLevel.Verbose, "CloseButton_Click");
             Model.PageExit(this, UiStateProcessor.PageExit.Cancel);
         }
     }
