@@ -24,7 +24,7 @@ namespace Torlatix.Dalladex.Vantage.Connector
 
 			// Pairs before the first File key are discarded; with no File key at all, nothing is
 			// returned.
-			var pairs = TrimLeadingFiles(ParseParameterList(str).ToArray()).ToArray();
+			var pairs = SkipToFirstFile(ParseParameterList(str).ToArray()).ToArray();
 			if (!pairs.Any())
 			{
 				yield break;
@@ -77,7 +77,7 @@ namespace Torlatix.Dalladex.Vantage.Connector
 			}
 		}
 
-		internal static IEnumerable<(string Key, string Value)> TrimLeadingFiles(IEnumerable<(string Key, string Value)> seq)
+		internal static IEnumerable<(string Key, string Value)> SkipToFirstFile(IEnumerable<(string Key, string Value)> seq)
 		{
 			if (!seq.Any())
 			{
@@ -86,7 +86,7 @@ namespace Torlatix.Dalladex.Vantage.Connector
 
 			var (key, _) = seq.First();
 			// Skips pairs one at a time until the first File key, which is kept as the head.
-			return IsFileKey(key) ? seq : TrimLeadingFiles(seq.Skip(1));
+			return IsFileKey(key) ? seq : SkipToFirstFile(seq.Skip(1));
 		}
 
 		internal static bool IsFileKey(string key)
