@@ -17,11 +17,11 @@ namespace Torlatix.Dalladex.Vantage.Connector
 			using (var sr = new StreamReader(stream))
 			using (var jsonTextReader = new JsonTextReader(sr))
 			{
-				return Seralizer.Deserialize<T>(jsonTextReader);
+				return Serializer.Deserialize<T>(jsonTextReader);
 			}
 		}
 
-		private static readonly JsonSerializer Seralizer = JsonSerializer.Create(new JsonSerializerSettings
+		private static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings
 		                                                                         {
 				                                                                         NullValueHandling = NullValueHandling.Ignore,
 				                                                                         TypeNameHandling = TypeNameHandling.None
