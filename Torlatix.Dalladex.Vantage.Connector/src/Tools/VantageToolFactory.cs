@@ -51,12 +51,12 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
                 // still load as one document.
                 doc.LoadXml($"<root>{xml}</root>");
 
-                if (!VantageToolConfiguration.TryParseXml((XmlElement)doc.DocumentElement.SelectSingleNode("Configuration"), out var f, out err, GetSkillNameRequired(result)))
+                if (!VantageToolConfiguration.TryParseXml((XmlElement)doc.DocumentElement.SelectSingleNode("Configuration"), out var configuration, out err, GetSkillNameRequired(result)))
                 {
                     return ErrorResult(out err, err);
                 }
 
-                configurable.Configuration = f;
+                configurable.Configuration = configuration;
 
                 return SuccessResult(out err, result);
             }
