@@ -18,7 +18,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Tools
 				// at Parse.
 				Code.NotNull(input?.TransactionId, nameof(input.TransactionId));
 				VantageLogger.Log($"Getting status of transaction '{input.TransactionId}'...");
-				var info = publicApi.CallAsync(client => publicApi.ApiPublicapiV1TransactionsGetAsync(System.Guid.Parse(input.TransactionId), cts.Token)).AsSync();
+				var info = publicApi.CallAsync(client => client.ApiPublicapiV1TransactionsGetAsync(System.Guid.Parse(input.TransactionId), cts.Token)).AsSync();
 				var output = new List<GetTransactionStatusOutput>();
 				// Always exactly one record per input.
 				output.Add(new GetTransactionStatusOutput(info.Id.ToString(), info.Status.ToString(), info.ManualReviewLink, info.Error));
