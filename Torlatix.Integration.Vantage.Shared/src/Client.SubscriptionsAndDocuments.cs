@@ -10,7 +10,7 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
 		{
 			var urlBuilder_ = new global::System.Text.StringBuilder();
 			// A trailing slash on BaseUrl is trimmed so the joined path never has a double slash;
-			// a null BaseUrl leaves a relative URL, which line 28 accepts through
+			// a null BaseUrl leaves a relative URL, which the request URI accepts through
 			// RelativeOrAbsolute.
 			urlBuilder_.Append(BaseUrl != null ? BaseUrl.TrimEnd('/') : "").Append("/api/publicapi/v1/subscriptions/{subscriptionId}");
 			// The id is formatted with the invariant culture and escaped before it replaces the
