@@ -75,17 +75,17 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
                 }
             }
 
-            foreach (var lineItemDef in linesItemValuesMap.Keys)
+            foreach (var rowKey in linesItemValuesMap.Keys)
             {
                 // The table name is the row key minus its trailing "_index", so "Items_2" gives
                 // "Items". Rows are appended in first-seen key order, not sorted by index.
-                string tableName = lineItemDef.Remove(lineItemDef.LastIndexOf("_", StringComparison.InvariantCulture));
+                string tableName = rowKey.Remove(rowKey.LastIndexOf("_", StringComparison.InvariantCulture));
                 if (!lineItems.TryGetValue(tableName, out var currentLinesItems))
                 {
                     currentLinesItems = new List<Dictionary<string, RecordField>>();
                     lineItems.Add(tableName, currentLinesItems);
                 }
-                currentLinesItems.Add(linesItemValuesMap[lineItemDef]);
+                currentLinesItems.Add(linesItemValuesMap[rowKey]);
             }
         }
 
@@ -100,26 +100,26 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
             return map;
         }
 
-        private static void CreateDocumentDefinitionFieldsMap(string parentName, ConceptField extractedField, Dictionary<string, ConceptField> fields, bool filterHiddenFields)
+        private static void CreateDocumentDefinitionFieldsMap(string parentName, ConceptField field, Dictionary<string, ConceptField> fields, bool filterHiddenFields)
         {
             // A hidden object field is skipped together with all of its descendants.
-            if (filterHiddenFields && extractedField.Hidden)
+            if (filterHiddenFields && field.Hidden)
                 return;
 
-            if (extractedField.FieldType == ExtractedFieldType.Concept)
+            if (field.FieldType == ExtractedFieldType.Concept)
             {
-                foreach (var conceptField in extractedField.ValueConcepts)
+                foreach (var concept in field.ValueConcepts)
                 {
-                    foreach (var f in conceptField.Fields)
+                    foreach (var childField in concept.Fields)
                     {
-                        CreateDocumentDefinitionFieldsMap($"{parentName}::{f.Name}", f, fields, filterHiddenFields);
+                        CreateDocumentDefinitionFieldsMap($"{parentName}::{childField.Name}", childField, fields, filterHiddenFields);
                     }
                 }
             }
             else
             {
                 // Only leaf fields are stored, and a duplicate full path makes Add throw.
-                fields.Add(parentName, extractedField);
+                fields.Add(parentName, field);
             }
         }
 
