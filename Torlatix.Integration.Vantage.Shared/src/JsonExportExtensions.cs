@@ -90,7 +90,7 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
                 if (field.Count > 1)
                 {
                     var count = 0;
-                    foreach (var ch in field)
+                    foreach (var extractedField in field)
                     {
                         var fieldKey = $"{field.ConceptField.Name}[{count++}]";
                         if (!string.IsNullOrEmpty(parentCollectionName))
@@ -98,7 +98,7 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
                             fieldKey = parentCollectionName + "::" + fieldKey;
                         }
 
-                        var fieldValue = GetFieldValue(ch);
+                        var fieldValue = GetFieldValue(extractedField);
                         resultFieldValues.Add(fieldKey, fieldValue);
                     }
                 }
@@ -140,10 +140,10 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
                     if (field.Count > 1)
                     {
                         var count = 0;
-                        foreach (var obj in field)
+                        foreach (var row in field)
                         {
                             var fieldName = $"{sectionName}[{count++}]";
-                            ExtractResultFieldsFromCollection(resultFieldValues, obj.ObjectValue.Fields, fieldName);
+                            ExtractResultFieldsFromCollection(resultFieldValues, row.ObjectValue.Fields, fieldName);
                         }
                     }
                 }
