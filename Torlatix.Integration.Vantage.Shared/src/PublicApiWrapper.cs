@@ -126,13 +126,13 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
         /// result file, and in that case the transaction is not deleted.
         /// </summary>
         public async Task<ExtractedDataExportResult> DoProcess(string skillId, string filePath,
-            double maxProcesisngTimeout,
+            double maxProcessingTimeout,
             double requestInterval)
         {
             var transactionId = await SendDocumentAsync(skillId,
                     new KeyValuePair<string, byte[]>(Path.GetFileName(filePath), File.ReadAllBytes(filePath)))
                 .Caf();
-            var dto = await WaitForCompletionOrTimeout(transactionId, maxProcesisngTimeout, requestInterval).Caf();
+            var dto = await WaitForCompletionOrTimeout(transactionId, maxProcessingTimeout, requestInterval).Caf();
 
             var resultFileId = dto.Documents?.FirstOrDefault()?
                 .ResultFiles?.FirstOrDefault(file => file.Type == ResultFileType.Json)?.FileId;
@@ -157,10 +157,10 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi
         /// Waits one interval before every status check, so the first request comes no earlier than
         /// one interval after start. Throws if manual review is needed, on timeout, or on failure.
         /// </summary>
-        private async Task<TransactionDto> WaitForCompletionOrTimeout(Guid transactionId, double maxProcesisngTimeout,
+        private async Task<TransactionDto> WaitForCompletionOrTimeout(Guid transactionId, double maxProcessingTimeout,
             double requestInterval)
         {
-            var timeout = TimeSpan.FromSeconds(maxProcesisngTimeout);
+            var timeout = TimeSpan.FromSeconds(maxProcessingTimeout);
             var deadline = DateTime.Now + timeout;
             TransactionDto documentResult;
             do
