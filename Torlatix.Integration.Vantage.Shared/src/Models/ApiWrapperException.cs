@@ -18,7 +18,7 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi.Models
         /// </summary>
         public ApiWrapperException(WebException ex)
             : base(string.Format(Resource.HttpRequestException,
-                   $"{((int) ex.Status)} ({(ex.Status).ToString()})",
+                   $"{(int) ex.Status} ({ex.Status.ToString()})",
                    ex.Message))
         {
         }
@@ -29,14 +29,14 @@ namespace Torlatix.Integration.Vantage.Shared.PublicApi.Models
         /// </summary>
         public ApiWrapperException(HttpStatusCode statusCode, AuthErrorResponse errorResponse)
             : base(string.Format(Resource.HttpRequestException,
-                   string.Format($"{((int) statusCode)} ({(statusCode).ToString()})"),
-                   ("error: " + errorResponse.Error + ", description: " + errorResponse.ErrorDescription)))
+                   $"{(int) statusCode} ({statusCode.ToString()})",
+                   "error: " + errorResponse.Error + ", description: " + errorResponse.ErrorDescription))
         {
         }
 
         public ApiWrapperException(HttpStatusCode statusCode, string message)
             : base(string.Format(Resource.HttpRequestException,
-                   string.Format($"{((int) statusCode)} ({(statusCode).ToString()})"),
+                   $"{(int) statusCode} ({statusCode.ToString()})",
                    message))
         {
         }
