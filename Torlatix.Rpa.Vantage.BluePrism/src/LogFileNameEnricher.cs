@@ -10,7 +10,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
     /// </summary>
     internal sealed class LogFileNameEnricher : ILogEventEnricher
     {
-        public const string FileName = "LogFilePath";
+        public const string PropertyName = "LogFilePath";
         private static bool _needUpdateProperty = true;
         private static LogEventProperty _property;
         private static string _filePath;
@@ -52,7 +52,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
             if (_needUpdateProperty)
             {
                 _needUpdateProperty = false;
-                _property = propertyFactory.CreateProperty(FileName, _filePath);
+                _property = propertyFactory.CreateProperty(PropertyName, _filePath);
             }
 
             if (_property != null)

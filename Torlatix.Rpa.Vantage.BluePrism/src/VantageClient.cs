@@ -113,7 +113,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 			_logger = new LoggerConfiguration()
 				.MinimumLevel.ControlledBy(_logLevelSwitch)
 				.Enrich.With<LogFileNameEnricher>()
-				.WriteTo.Map("LogFilePath", (logFilePath, wt) =>
+				.WriteTo.Map(LogFileNameEnricher.PropertyName, (logFilePath, wt) =>
 					wt.File(logFilePath ?? "",
 						restrictedToMinimumLevel: Serilog.Events.LogEventLevel.Verbose,
 						outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",
