@@ -239,11 +239,10 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 						var result = new TransactionProcessingResult();
 						while (true)
 						{
-							var ct = cts.Token;
 							// The cancellation check runs before each sleep. Because the sleep
 							// comes before every request, including the first, the first request
 							// waits one full delay.
-							ct.ThrowIfCancellationRequested();
+							cts.Token.ThrowIfCancellationRequested();
 
 							Thread.Sleep(delay);
 							var tr = api.Call(x => x.ApiPublicapiV1TransactionsGetAsync(Guid.Parse(transactionId), cts.Token).AsSync());
@@ -292,7 +291,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 								foreach (var document in tr.Documents)
 								{
 									var (edString, fullText, resultFiles) = GetFiles(api, tr, document);
-									var (className, isClassificationConfident, classifiations) = GetClassificationResults(document);
+									var (className, isClassificationConfident, classifications) = GetClassificationResults(document);
 									// Fields are filled only when the document has a JSON export.
 									// Otherwise Fields stays null.
 									var fields = edString != null ? GetFields(JsonConvert.DeserializeObject<ExtractedDataExportResult>(edString)) : null;
@@ -303,7 +302,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 										ResultFiles = resultFiles,
 										ClassName = className,
 										IsClassificationConfident = isClassificationConfident,
-										ClassificationResults = classifiations,
+										ClassificationResults = classifications,
 										Fields = fields
 									});
 								}
@@ -432,20 +431,20 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 							}
 						}
 
-						// A null table yields a null tp, which the ?. in the metadata below allows
+						// A null table yields null registrationParameters, which the ?. in the metadata below allows
 						// for.
-						var tp = transactionRegistrationParameters.ToDto<RegistrationParameter>()?.ToList()!;
-						var ips = inputFiles.ToDto<InputFile>()?.ToList()!;
+						var registrationParameters = transactionRegistrationParameters.ToDto<RegistrationParameter>()?.ToList();
+						var files = inputFiles.ToDto<InputFile>()?.ToList();
 						// At least one input file is required. Registration parameters may be
 						// absent.
-						if (ips.IsNullOrEmpty())
+						if (files.IsNullOrEmpty())
 						{
 							throw new ArgumentException("Input files collection is missing/empty.", nameof(inputFiles));
 						}
 
 						var transactionMetadata = new TransactionLaunchMetadataDto {
-							RegistrationParameters = tp?.Select(r => r.ToTransactionParameter()).ToList(),
-							Files = ips.Select(f => new TransactionFileMetadataDto {
+							RegistrationParameters = registrationParameters?.Select(r => r.ToTransactionParameter()).ToList(),
+							Files = files.Select(f => new TransactionFileMetadataDto {
 								Index = f.Index,
 								RegistrationParameters = f.FileRegistrationParameters?.Select(r => r.ToFileParameter()).ToList()
 							}).ToList()
@@ -453,7 +452,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 
 						// All files are opened before the launch and stay open during the upload.
 						// The finally block closes them whether the launch succeeds or throws.
-						var streams = ips.Select(f => new FileStream(f.FilePath, FileMode.Open, FileAccess.Read))
+						var streams = files.Select(f => new FileStream(f.FilePath, FileMode.Open, FileAccess.Read))
 							.ToDisposableList();
 						try
 						{
