@@ -37,7 +37,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
             }
 
             Debug("INF: begin loading dlls.");
-            var loadedAssemblies = AppDomain.CurrentDomain.GetAssemblies().ToArray();
+            var loadedAssemblies = AppDomain.CurrentDomain.GetAssemblies();
 
             foreach (var resource in _currentAsm.GetManifestResourceNames())
             {
@@ -81,9 +81,8 @@ namespace Torlatix.Rpa.Vantage.BluePrism
         /// </summary>
         public object Invoke()
         {
-            var t = _currentAsm.GetType(bpVantageClientName);
-            var instance = Activator.CreateInstance(t);
-            return instance;
+            var clientType = _currentAsm.GetType(bpVantageClientName);
+            return Activator.CreateInstance(clientType);
         }
 
         #region local methods
@@ -106,7 +105,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism
 
             // Falls back to matching the simple name only, ignoring version, culture and key; the
             // first match wins.
-            asm = _assemblies.FirstOrDefault(x => Short(x.Key).Equals(Short(args.Name), StringComparison.OrdinalIgnoreCase)).Value;
+            asm = _assemblies.FirstOrDefault(x => SimpleName(x.Key).Equals(SimpleName(args.Name), StringComparison.OrdinalIgnoreCase)).Value;
 
             if (asm == null)
             {
@@ -116,10 +115,9 @@ namespace Torlatix.Rpa.Vantage.BluePrism
             return asm;
         }
 
-        private static string Short(string asmName)
+        private static string SimpleName(string asmName)
         {
-            string[] split = asmName.Split(',');
-            return split[0];
+            return asmName.Split(',')[0];
         }
 
         private static void Debug(string txt)
