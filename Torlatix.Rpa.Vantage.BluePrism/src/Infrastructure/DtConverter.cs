@@ -178,8 +178,7 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Infrastructure
 			if(IsSupportedType(propType))
 			{
 				// Convert.ChangeType cannot target Nullable<T>, so int? is converted as int.
-				var unwrapedPropType = propType.UnwrapIfNullable();
-				return Convert.ChangeType(value, unwrapedPropType);
+				return Convert.ChangeType(value, propType.UnwrapIfNullable());
 			}
 			var table = (DataTable)value;
 			var isEnumerable = IsEnumerable(propType);
@@ -236,11 +235,9 @@ namespace Torlatix.Rpa.Vantage.BluePrism.Infrastructure
 		{
 			if(!IsSupportedType(elementType))
 			{
-				IEnumerable<object> dtos = DeserializeDtos(value, elementType, memberPath);
-				return dtos;
+				return DeserializeDtos(value, elementType, memberPath);
 			}
-			var results = DeserializeSingleColumn(prop, value);
-			return results;
+			return DeserializeSingleColumn(prop, value);
 		}
 		private static IEnumerable<object> DeserializeSingleColumn(PropertyInfo prop,
 			DataTable value, string memberPath = null)
