@@ -28,7 +28,7 @@ internal partial class Module1
         self->Messages.Free();
     }
 
-    internal static unsafe void wh(b.LanguageSupport* self)
+    internal static unsafe void wh(CrtImplementationDetails.LanguageSupport* self)
     {
         lv = false;
         OnDefaultAppDomainLoadFailed(self);
@@ -44,7 +44,7 @@ internal partial class Module1
             lx = true;
             md = true;
         }
-        StartupProgress = b.Progress.Completed;
+        StartupProgress = CrtImplementationDetails.Progress.Completed;
         RegisterUnloadEvents(self);
         UnloadRegistered = 1;
         InitializedFlag = true;

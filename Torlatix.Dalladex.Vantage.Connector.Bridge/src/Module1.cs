@@ -11,29 +11,29 @@ using Torlatix.Dalladex.Vantage.Connector;
 internal partial class Module1
 {
     [FixedAddressValueType]
-    internal static a.NativeCriticalSection ExitLockPrimary;
+    internal static CrtImplementationDetails.NativeCriticalSection ExitLockPrimary;
     [FixedAddressValueType]
-    internal static a.NativeCriticalSection ExitLockSecondary;
+    internal static CrtImplementationDetails.NativeCriticalSection ExitLockSecondary;
     [FixedAddressValueType]
-    internal static a.NativeCriticalSection ExitLockTertiary;
+    internal static CrtImplementationDetails.NativeCriticalSection ExitLockTertiary;
     [FixedAddressValueType]
-    internal static a.NativeCriticalSection ExitLockQuaternary;
+    internal static CrtImplementationDetails.NativeCriticalSection ExitLockQuaternary;
     [FixedAddressValueType]
-    internal static a.NativeCriticalSection ExitLockQuinary;
+    internal static CrtImplementationDetails.NativeCriticalSection ExitLockQuinary;
     [FixedAddressValueType]
     internal static int UnloadOnceFlag;
     [FixedAddressValueType]
-    internal static b.Progress StartupProgress;
+    internal static CrtImplementationDetails.Progress StartupProgress;
     [FixedAddressValueType]
-    internal static b.Progress ExitProgress;
+    internal static CrtImplementationDetails.Progress ExitProgress;
     [FixedAddressValueType]
     internal static int UnloadRegistered;
     [FixedAddressValueType]
     internal static bool InitializedFlag;
     [FixedAddressValueType]
-    internal static b.Progress ManagedProgress;
+    internal static CrtImplementationDetails.Progress ManagedProgress;
     [FixedAddressValueType]
-    internal static b.Progress ThreadProgress;
+    internal static CrtImplementationDetails.Progress ThreadProgress;
     [FixedAddressValueType]
     internal static unsafe delegate*<void>* __onexitend_app_domain;
     [FixedAddressValueType]
@@ -619,22 +619,22 @@ internal partial class Module1
 
     internal static void ThrowNestedLoadFailure(Exception innerException, Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void ThrowLoadFailure(string errorMessage)
     {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowLoadFailure(string errorMessage, Exception innerException)
     {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     internal static void RegisterUnloadHandler(EventHandler handler)
     {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -693,26 +693,26 @@ internal partial class Module1
 
     internal static void ResetManagedProgress()
     {
-        ManagedProgress = b.Progress.NotStarted;
+        ManagedProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetStartupProgress()
     {
-        StartupProgress = b.Progress.NotStarted;
+        StartupProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetThreadProgress()
     {
-        ThreadProgress = b.Progress.NotStarted;
+        ThreadProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetExitProgress()
     {
-        ExitProgress = b.Progress.NotStarted;
+        ExitProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     [SecuritySafeCritical]
-    internal static unsafe void OnDefaultAppDomainLoadFailed(b.LanguageSupport* self)
+    internal static unsafe void OnDefaultAppDomainLoadFailed(CrtImplementationDetails.LanguageSupport* self)
     {
         // The message is stored before vt runs, so a load failure caused by vt reports that the
         // default appdomain could not be initialised.
@@ -722,7 +722,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void RegisterUnloadEvents(b.LanguageSupport* self)
+    internal static unsafe void RegisterUnloadEvents(CrtImplementationDetails.LanguageSupport* self)
     {
         SetErrorMessage((ErrorHandle*)self, "The C++ module failed to load during registration for the unload events.\n");
         // The error text is set before registering, so a failure in AddHandler is reported as an
@@ -777,7 +777,7 @@ internal partial class Module1
     [SecurityCritical]
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static unsafe void HandleRegistrationFailure(b.LanguageSupport* self, Exception innerException)
+    internal static unsafe void HandleRegistrationFailure(CrtImplementationDetails.LanguageSupport* self, Exception innerException)
     {
         // Any exception raised while undoing a failed load is rethrown together with the original
         // one, so neither cause is lost.
@@ -801,14 +801,14 @@ internal partial class Module1
     }
 
     [SecurityCritical]
-    internal static unsafe b.LanguageSupport* AllocateLanguageSupportHandle(b.LanguageSupport* self)
+    internal static unsafe CrtImplementationDetails.LanguageSupport* AllocateLanguageSupportHandle(CrtImplementationDetails.LanguageSupport* self)
     {
         AllocateErrorHandle((ErrorHandle*)self);
         return self;
     }
 
     [SecurityCritical]
-    internal static unsafe void FreeLanguageSupportHandle(b.LanguageSupport* self)
+    internal static unsafe void FreeLanguageSupportHandle(CrtImplementationDetails.LanguageSupport* self)
     {
         FreeErrorHandle((ErrorHandle*)self);
     }
@@ -816,7 +816,7 @@ internal partial class Module1
     [SecurityCritical]
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static unsafe void LoadModule(b.LanguageSupport* self)
+    internal static unsafe void LoadModule(CrtImplementationDetails.LanguageSupport* self)
     {
         bool replace = false;
         // The increment of ly sits in an empty try's finally so a thread abort cannot land between
@@ -1014,7 +1014,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [SecurityCritical]

@@ -21,7 +21,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Bridge
         /// </summary>
         public static void LoadModule()
         {
-            b.LanguageSupport languageSupport;
+            CrtImplementationDetails.LanguageSupport languageSupport;
             Module1.AllocateLanguageSupportHandle(&languageSupport);
             try
             {

@@ -1,4 +1,4 @@
-// Stands in for the C++ runtime the bridge was built with (the standard library containers, the C runtime startup and the C++/CLI module support): the std, a, b and global native types Module1.cs names, as plain declarations.
+// Stands in for the C++ runtime the bridge was built with (the standard library containers, the C runtime startup and the C++/CLI module support): the std, CrtImplementationDetails and global native types Module1.cs names, as plain declarations.
 using System;
 using System.Collections.Generic;
 
@@ -67,15 +67,12 @@ namespace std
     }
 }
 
-namespace a
+namespace CrtImplementationDetails
 {
     internal struct NativeCriticalSection
     {
     }
-}
 
-namespace b
-{
     // The module's own type: Module1 resolves method tokens through its module.
     internal static class ThisModule
     {

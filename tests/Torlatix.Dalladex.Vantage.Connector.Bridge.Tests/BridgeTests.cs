@@ -151,7 +151,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Bridge.Tests
 			Module1.__scrt_current_native_startup_state = __scrt_native_startup_state.initializing;
 			try
 			{
-				var ex = Assert.Throws<b.ModuleLoadException>(ToolBridge.LoadModule);
+				var ex = Assert.Throws<CrtImplementationDetails.ModuleLoadException>(ToolBridge.LoadModule);
 
 				Assert.Equal("The C++ module failed to load during native initialization.\n", ex.Message);
 				Assert.IsType<InvalidOperationException>(ex.InnerException);
