@@ -3,34 +3,34 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-    // Native startup done for the process (lx) and for this appdomain (md); ma would mark a native C runtime that
+    // Native startup done for the process and for this appdomain; NativeRuntimeStarted would mark a native C runtime that
     // _cexit must close, which a managed load never starts.
-    internal static bool lx;
-    internal static bool md;
-    internal static bool ma;
+    internal static bool NativeStartedForProcess;
+    internal static bool NativeStartedForAppDomain;
+    internal static bool NativeRuntimeStarted;
     // The number of loads that have not been undone.
-    internal static int ly;
-    // Set once wk has undone the load.
-    internal static bool lv;
+    internal static int LoadCount;
+    // Set once UninitializeModule has undone the load.
+    internal static bool ShutdownComplete;
     // The module's exit list: begin, end and size (set by _initatexit_m).
-    internal static unsafe delegate*<void>* mp;
-    internal static unsafe delegate*<void>* mu;
-    internal static ulong mq;
+    internal static unsafe delegate*<void>* __onexitbegin_m;
+    internal static unsafe delegate*<void>* __onexitend_m;
+    internal static ulong __exit_list_size_m;
 
-    internal static unsafe void va(CToolMessageHelper* self, int level, string message)
+    internal static unsafe void OutputMessage(CToolMessageHelper* self, int level, string message)
     {
         self->OutputMessage(level, message);
     }
 
-    internal static unsafe void qe(ClrToolInterface* self)
+    internal static unsafe void DestroyToolInterface(ClrToolInterface* self)
     {
         FreeToolHandle((ToolGcHandle*)&self->Tool);
         self->Messages.Free();
     }
 
-    internal static unsafe void wh(CrtImplementationDetails.LanguageSupport* self)
+    internal static unsafe void InitializeModule(CrtImplementationDetails.LanguageSupport* self)
     {
-        lv = false;
+        ShutdownComplete = false;
         OnDefaultAppDomainLoadFailed(self);
         SetErrorMessage((ErrorHandle*)self, "The C++ module failed to load during native initialization.\n");
         // A native startup already under way was begun by a load that has not finished; it cannot be completed here.
@@ -41,8 +41,8 @@ internal partial class Module1
         if (IsNativeStartupPending())
         {
             __scrt_current_native_startup_state = __scrt_native_startup_state.initialized;
-            lx = true;
-            md = true;
+            NativeStartedForProcess = true;
+            NativeStartedForAppDomain = true;
         }
         StartupProgress = CrtImplementationDetails.Progress.Completed;
         RegisterUnloadEvents(self);
@@ -50,7 +50,7 @@ internal partial class Module1
         InitializedFlag = true;
     }
 
-    internal static unsafe void wk()
+    internal static unsafe void UninitializeModule()
     {
         OnProcessExit(null);
         ResetUnloadRegistered();
@@ -60,20 +60,20 @@ internal partial class Module1
         ResetStartupProgress();
         ResetThreadProgress();
         ResetExitProgress();
-        lv = true;
+        ShutdownComplete = true;
     }
 
-    internal static unsafe void ww(object value)
+    internal static unsafe void StoreManagedHandle(object value)
     {
         ManagedHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
     }
 
-    internal static object wx()
+    internal static object ReadManagedHandle()
     {
         return GetManagedHandleValue();
     }
 
-    internal static unsafe void wy()
+    internal static unsafe void FreeManagedHandle()
     {
         GCHandle.FromIntPtr(new IntPtr(ManagedHandle)).Free();
         ManagedHandle = null;

@@ -253,22 +253,22 @@ internal partial class Module1
 
     internal static unsafe void DestroyContainerA(std.Slot* self)
     {
-        ol((std.ContainerHeadBo*)self, (std.ContainerHeadBp*)self);
+        DestroyContents((std.ContainerHeadBo*)self, (std.ContainerHeadBp*)self);
     }
 
     internal static unsafe void DestroyContainerBa(std.Header* self)
     {
-        nw(self);
+        DestroyContents(self);
     }
 
     internal static unsafe void DestroyContainerBb(std.Cursor* self)
     {
-        nx(self);
+        DestroyContents(self);
     }
 
     internal static unsafe void DestroyContainerBe(std.Anchor* self)
     {
-        ny(self);
+        DestroyContents(self);
     }
 
     internal static unsafe void ReleaseContainerBi(std.ContainerHeadBi* self)
@@ -277,12 +277,12 @@ internal partial class Module1
 
     internal static unsafe void FreeContainerBk(std.ContainerHeadBk* self)
     {
-        // The first 8 bytes hold the pointer; when it is zero nothing was allocated and ny is
+        // The first 8 bytes hold the pointer; when it is zero nothing was allocated and FreeLargeBlock is
         // skipped.
         ulong pointer = (ulong)*(long*)self;
         if (pointer != 0ul)
         {
-            ny(pointer);
+            FreeLargeBlock(pointer);
         }
     }
 
@@ -293,20 +293,20 @@ internal partial class Module1
     internal static unsafe SRC.MiniXmlParser.TagInfo.Attribute* AllocateAttributes(std.ContainerHeadBq* self, ulong count)
     {
         // 576460752303423487 is the largest count whose size at 32 bytes per attribute still fits
-        // in 64 bits; above it nd is called instead of letting the multiplication wrap.
+        // in 64 bits; above it ThrowLengthError is called instead of letting the multiplication wrap.
         if (count > 576460752303423487ul)
         {
-            nd();
+            ThrowLengthError();
         }
         // For example, 4 attributes need 128 bytes and go through @new; 128 attributes need 4096
-        // bytes and go through ou.
+        // bytes and go through AllocateLargeBlock.
         ulong size = count * 32ul;
         void* block;
-        // Requests of 4096 bytes or more go to ou and smaller ones to @new; the matching release
+        // Requests of 4096 bytes or more go to AllocateLargeBlock and smaller ones to @new; the matching release
         // has to use the same split. A count of zero returns null without allocating.
         if (size >= 4096ul)
         {
-            block = ou(size);
+            block = AllocateLargeBlock(size);
         }
         else if (size != 0ul)
         {
@@ -332,16 +332,16 @@ internal partial class Module1
     internal static unsafe char* AllocateChars(std.ContainerHeadBr* self, ulong count)
     {
         // Each char is 2 bytes, so counts above 2^63 - 1 would overflow the size; such counts go
-        // to nd.
+        // to ThrowLengthError.
         if (count > 9223372036854775807ul)
         {
-            nd();
+            ThrowLengthError();
         }
         ulong size = count * 2ul;
         void* block;
         if (size >= 4096ul)
         {
-            block = ou(size);
+            block = AllocateLargeBlock(size);
         }
         else if (size != 0ul)
         {
@@ -359,13 +359,13 @@ internal partial class Module1
         // 230584300921369395 times 80 bytes is the largest node count that fits in 64 bits.
         if (count > 230584300921369395ul)
         {
-            nd();
+            ThrowLengthError();
         }
         ulong size = count * 80ul;
         void* block;
         if (size >= 4096ul)
         {
-            block = ou(size);
+            block = AllocateLargeBlock(size);
         }
         else if (size != 0ul)
         {
@@ -388,7 +388,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyRecordStream(SRC.RecordStream* self)
     {
-        pr(self);
+        DestroyContents(self);
     }
 
     internal static unsafe void ReleaseToolHandleDetails(msclr.interop.details.ToolHandleDetails* self)
@@ -418,9 +418,9 @@ internal partial class Module1
 
     internal static unsafe void* DeleteToolInterface(ClrToolInterface* self, uint flags)
     {
-        qe(self);
+        DestroyToolInterface(self);
         // Bit 0 of flags asks for the memory to be released after destruction, with the fixed
-        // object size of 592 bytes; without it only qe runs and the caller still owns the storage.
+        // object size of 592 bytes; without it only DestroyToolInterface runs and the caller still owns the storage.
         if ((flags & 1u) != 0u)
         {
             delete((void*)self, 592ul);
@@ -460,7 +460,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyContainerAr(std.Ticket* self)
     {
-        qr((std.ListNodeBh*)self, (std.ContainerHeadBl*)self);
+        DestroyContents((std.ListNodeBh*)self, (std.ContainerHeadBl*)self);
     }
 
     internal static unsafe std.ContainerNodeBg* AllocateContainerBg(std.ContainerHeadBl* self, ulong count)
@@ -468,13 +468,13 @@ internal partial class Module1
         // 461168601842738790 times 40 bytes is the largest node count that fits in 64 bits.
         if (count > 461168601842738790ul)
         {
-            nd();
+            ThrowLengthError();
         }
         ulong size = count * 40ul;
         void* block;
         if (size >= 4096ul)
         {
-            block = ou(size);
+            block = AllocateLargeBlock(size);
         }
         else if (size != 0ul)
         {
@@ -489,12 +489,12 @@ internal partial class Module1
 
     internal static unsafe void DestroyContainerCc(std.ContainerHeadCc* self)
     {
-        qy((std.ContainerHeadCb*)self);
+        DestroyContents((std.ContainerHeadCb*)self);
     }
 
     internal static unsafe void DestroyContainerCa(std.ContainerHeadCa* self)
     {
-        qy((std.ContainerHeadCb*)self);
+        DestroyContents((std.ContainerHeadCb*)self);
     }
 
     internal static unsafe std.IteratorAv* InitIteratorAv(std.IteratorAv* self, std.ContainerNodeBg* node, std.ListNodeBh* list)
@@ -515,7 +515,7 @@ internal partial class Module1
 
     internal static unsafe SRC.Error* InitErrorRecord(SRC.Error* self, char* message)
     {
-        rx((SRC.RecordList*)self, message, null, null, null, null);
+        InitRecordList((SRC.RecordList*)self, message, null, null, null, null);
         return self;
     }
 
@@ -525,13 +525,13 @@ internal partial class Module1
         // whose size fits in 64 bits.
         if (count > 2305843009213693951ul)
         {
-            nd();
+            ThrowLengthError();
         }
         ulong size = count * 8ul;
         void* block;
         if (size >= 4096ul)
         {
-            block = ou(size);
+            block = AllocateLargeBlock(size);
         }
         else if (size != 0ul)
         {
@@ -546,12 +546,12 @@ internal partial class Module1
 
     internal static unsafe SRC.RecordList* AssignRecordList(SRC.RecordList* self, SRC.RecordList* other)
     {
-        // Assigning a list to itself is skipped, because oc would clear the source before of
+        // Assigning a list to itself is skipped, because ClearWideBlock would clear the source before CopyWideBlock
         // copies from it.
         if ((nint)self != (nint)other)
         {
-            oc((std.WideBlock*)self);
-            of((std.WideBlock*)self, (std.WideBlock*)other);
+            ClearWideBlock((std.WideBlock*)self);
+            CopyWideBlock((std.WideBlock*)self, (std.WideBlock*)other);
         }
         return self;
     }
@@ -562,7 +562,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyContainerAy(std.Descriptor* self)
     {
-        sk(self);
+        DestroyContents(self);
     }
 
     internal static unsafe void ReleaseResourceHolder(std.ResourceHolderDs* self)
@@ -612,7 +612,7 @@ internal partial class Module1
         // logged as a separate message at level 3.
         do
         {
-            va(self, 3, current.ToString());
+            OutputMessage(self, 3, current.ToString());
             current = current.InnerException;
         } while (current != null);
     }
@@ -665,15 +665,15 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsNativeStartupPending()
     {
-        // Native startup is pending either when vp holds and lx is not yet set, or when vq holds,
-        // md is not set and the native state is still uninitialized.
-        return vp() && !lx || vq() && !md && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized;
+        // Native startup is pending either when IsDefaultAppDomain holds and NativeStartedForProcess is not yet set, or when IsNativeStartupLeftToModule holds,
+        // NativeStartedForAppDomain is not set and the native state is still uninitialized.
+        return IsDefaultAppDomain() && !NativeStartedForProcess || IsNativeStartupLeftToModule() && !NativeStartedForAppDomain && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsShutdownComplete()
     {
-        return lv;
+        return ShutdownComplete;
     }
 
     internal static void ResetUnloadRegistered()
@@ -714,10 +714,10 @@ internal partial class Module1
     [SecuritySafeCritical]
     internal static unsafe void OnDefaultAppDomainLoadFailed(CrtImplementationDetails.LanguageSupport* self)
     {
-        // The message is stored before vt runs, so a load failure caused by vt reports that the
+        // The message is stored before InitializeDefaultDomain runs, so a load failure caused by it reports that the
         // default appdomain could not be initialised.
         SetErrorMessage((ErrorHandle*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        vt();
+        InitializeDefaultDomain();
     }
 
     [SecurityCritical]
@@ -739,17 +739,17 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int OnProcessExit(void* cookie)
     {
-        // The exit callback runs first; _cexit only runs when ma shows native startup completed,
+        // The exit callback runs first; _cexit only runs when NativeRuntimeStarted shows native startup completed,
         // and resetting the startup state afterwards lets a later load initialise again.
         _exit_callback();
-        lx = false;
-        if (ma)
+        NativeStartedForProcess = false;
+        if (NativeRuntimeStarted)
         {
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
-            ma = false;
+            NativeRuntimeStarted = false;
         }
-        md = false;
+        NativeStartedForAppDomain = false;
         return 0;
     }
 
@@ -758,18 +758,18 @@ internal partial class Module1
     [PrePrepareMethod]
     internal static void OnAppDomainUnload(object sender, EventArgs e)
     {
-        // UnloadOnceFlag is swapped to 1 atomically so the exit callback and wk run at most once
+        // UnloadOnceFlag is swapped to 1 atomically so the exit callback and UninitializeModule run at most once
         // even if several unload notifications arrive; nothing happens until UnloadRegistered is
         // nonzero.
         if (UnloadRegistered != 0 && Interlocked.Exchange(ref UnloadOnceFlag, 1) == 0)
         {
-            // The decrement result is captured before the exit callback runs, so wk is chosen by
+            // The decrement result is captured before the exit callback runs, so UninitializeModule is chosen by
             // this call's own decrement and not by a value another thread changes later.
-            bool lastReference = Interlocked.Decrement(ref ly) == 0;
+            bool lastReference = Interlocked.Decrement(ref LoadCount) == 0;
             RunAppExitCallback();
             if (lastReference)
             {
-                wk();
+                UninitializeModule();
             }
         }
     }
@@ -783,11 +783,11 @@ internal partial class Module1
         // one, so neither cause is lost.
         try
         {
-            bool lastReference = Interlocked.Decrement(ref ly) == 0;
+            bool lastReference = Interlocked.Decrement(ref LoadCount) == 0;
             RunAppExitCallback();
             if (lastReference)
             {
-                wk();
+                UninitializeModule();
             }
         }
         catch (Exception ex)
@@ -819,14 +819,14 @@ internal partial class Module1
     internal static unsafe void LoadModule(CrtImplementationDetails.LanguageSupport* self)
     {
         bool replace = false;
-        // The increment of ly sits in an empty try's finally so a thread abort cannot land between
+        // The increment of LoadCount sits in an empty try's finally so a thread abort cannot land between
         // the increment and setting replace; replace then tells the catch blocks whether the count
         // must be undone.
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
             // The error text is set before each stage so that, on failure, GetErrorMessage reports
-            // the last stage reached; wh may replace it with a more specific message.
+            // the last stage reached; InitializeModule may replace it with a more specific message.
             SetErrorMessage((ErrorHandle*)self, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
             try
@@ -834,17 +834,17 @@ internal partial class Module1
             }
             finally
             {
-                // ly counts loaded instances; HandleRegistrationFailure decrements it and runs wk
+                // LoadCount counts loaded instances; HandleRegistrationFailure decrements it and runs UninitializeModule
                 // only when it reaches zero, so this increment and that decrement must stay
                 // paired.
-                Interlocked.Increment(ref ly);
+                Interlocked.Increment(ref LoadCount);
                 replace = true;
             }
-            wh(self);
+            InitializeModule(self);
         }
         catch (Exception ex)
         {
-            // Only roll back the count when the increment actually happened; otherwise ly would be
+            // Only roll back the count when the increment actually happened; otherwise LoadCount would be
             // decremented below the value it had before this call.
             if (replace)
             {
@@ -919,10 +919,10 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe void SetManagedHandle(object value)
     {
-        // ManagedHandle is cleared before ww stores the new value, so no reader picks up the old
+        // ManagedHandle is cleared before StoreManagedHandle stores the new value, so no reader picks up the old
         // pointer in between.
         ManagedHandle = null;
-        ww(value);
+        StoreManagedHandle(value);
     }
 
     [DebuggerStepThrough]
@@ -930,7 +930,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool HasManagedHandle()
     {
-        return wx() != null;
+        return ReadManagedHandle() != null;
     }
 
     [SecurityCritical]
@@ -952,11 +952,11 @@ internal partial class Module1
     internal static void DecrementScope()
     {
         ActivationCount = ActivationCount - 1;
-        // When the last scope exits, wy runs; every EnsureScope call needs a matching ExitScope or
+        // When the last scope exits, FreeManagedHandle runs; every EnsureScope call needs a matching ExitScope or
         // the count never returns to zero.
         if (ActivationCount == 0)
         {
-            wy();
+            FreeManagedHandle();
         }
     }
 
@@ -988,9 +988,9 @@ internal partial class Module1
             IntPtr block = Marshal.AllocHGlobal(256);
             // Pointers are stored encoded with EncodePointer, so every reader has to call
             // DecodePointer before using them.
-            mp = (delegate*<void>*)EncodePointer(block.ToPointer());
-            mu = mp;
-            mq = 32ul;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(block.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size_m = 32ul;
             result = 1;
         }
         return result;

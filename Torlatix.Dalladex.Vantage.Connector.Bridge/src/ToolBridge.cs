@@ -53,7 +53,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Bridge
                 var tool = VantageToolFactory.FromConfigurationXml<T>(configurationXml, out var err);
                 if (tool == null)
                 {
-                    Module1.va(&_tool->Messages, 3, err);
+                    Module1.OutputMessage(&_tool->Messages, 3, err);
                     _hasErrors = true;
                     return false;
                 }

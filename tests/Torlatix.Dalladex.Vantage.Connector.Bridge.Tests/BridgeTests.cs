@@ -67,9 +67,9 @@ namespace Torlatix.Dalladex.Vantage.Connector.Bridge.Tests
 		[Fact]
 		public void Engine_LoadsModule_RunsTool_AndUnloads()
 		{
-			var loads = Module1.ly;
+			var loads = Module1.LoadCount;
 			ToolBridge.LoadModule();
-			Assert.Equal(loads + 1, Module1.ly);
+			Assert.Equal(loads + 1, Module1.LoadCount);
 			Assert.Equal(1, Module1.UnloadRegistered);
 
 			var bridge = new ToolBridge(_engine);
@@ -83,7 +83,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Bridge.Tests
 			Assert.True(Guid.TryParse((string)output["TransactionId"], out _));
 
 			Module1.OnAppDomainUnload(null, EventArgs.Empty);
-			Assert.Equal(loads, Module1.ly);
+			Assert.Equal(loads, Module1.LoadCount);
 			Assert.Equal(loads == 0, Module1.IsShutdownComplete());
 		}
 
@@ -146,7 +146,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Bridge.Tests
 		[Fact]
 		public void FailingLoadStage_RaisesModuleLoadException_AndRollsBackLoadCount()
 		{
-			var loads = Module1.ly;
+			var loads = Module1.LoadCount;
 			var state = Module1.__scrt_current_native_startup_state;
 			Module1.__scrt_current_native_startup_state = __scrt_native_startup_state.initializing;
 			try
@@ -155,7 +155,7 @@ namespace Torlatix.Dalladex.Vantage.Connector.Bridge.Tests
 
 				Assert.Equal("The C++ module failed to load during native initialization.\n", ex.Message);
 				Assert.IsType<InvalidOperationException>(ex.InnerException);
-				Assert.Equal(loads, Module1.ly);
+				Assert.Equal(loads, Module1.LoadCount);
 			}
 			finally
 			{
