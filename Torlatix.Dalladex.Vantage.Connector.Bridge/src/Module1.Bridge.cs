@@ -31,7 +31,7 @@ internal partial class Module1
     internal static unsafe void InitializeModule(CrtImplementationDetails.LanguageSupport* self)
     {
         ShutdownComplete = false;
-        OnDefaultAppDomainLoadFailed(self);
+        InitializeDefaultAppDomain(self);
         SetErrorMessage((ErrorHandle*)self, "The C++ module failed to load during native initialization.\n");
         // A native startup already under way was begun by a load that has not finished; it cannot be completed here.
         if (__scrt_current_native_startup_state == __scrt_native_startup_state.initializing)

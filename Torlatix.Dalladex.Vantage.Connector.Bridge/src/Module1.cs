@@ -712,7 +712,7 @@ internal partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static unsafe void OnDefaultAppDomainLoadFailed(CrtImplementationDetails.LanguageSupport* self)
+    internal static unsafe void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* self)
     {
         // The message is stored before InitializeDefaultDomain runs, so a load failure caused by it reports that the
         // default appdomain could not be initialised.
@@ -777,7 +777,7 @@ internal partial class Module1
     [SecurityCritical]
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static unsafe void HandleRegistrationFailure(CrtImplementationDetails.LanguageSupport* self, Exception innerException)
+    internal static unsafe void CleanupFailedLoad(CrtImplementationDetails.LanguageSupport* self, Exception innerException)
     {
         // Any exception raised while undoing a failed load is rethrown together with the original
         // one, so neither cause is lost.
@@ -818,9 +818,9 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     internal static unsafe void LoadModule(CrtImplementationDetails.LanguageSupport* self)
     {
-        bool replace = false;
+        bool loadCounted = false;
         // The increment of LoadCount sits in an empty try's finally so a thread abort cannot land between
-        // the increment and setting replace; replace then tells the catch blocks whether the count
+        // the increment and setting loadCounted; loadCounted then tells the catch blocks whether the count
         // must be undone.
         RuntimeHelpers.PrepareConstrainedRegions();
         try
@@ -834,11 +834,11 @@ internal partial class Module1
             }
             finally
             {
-                // LoadCount counts loaded instances; HandleRegistrationFailure decrements it and runs UninitializeModule
+                // LoadCount counts loaded instances; CleanupFailedLoad decrements it and runs UninitializeModule
                 // only when it reaches zero, so this increment and that decrement must stay
                 // paired.
                 Interlocked.Increment(ref LoadCount);
-                replace = true;
+                loadCounted = true;
             }
             InitializeModule(self);
         }
@@ -846,9 +846,9 @@ internal partial class Module1
         {
             // Only roll back the count when the increment actually happened; otherwise LoadCount would be
             // decremented below the value it had before this call.
-            if (replace)
+            if (loadCounted)
             {
-                HandleRegistrationFailure(self, ex);
+                CleanupFailedLoad(self, ex);
             }
             // ThrowLoadFailure always throws, so the load failure surfaces with whatever message
             // the error handle holds at the moment of failure.
@@ -856,9 +856,9 @@ internal partial class Module1
         }
         catch
         {
-            if (replace)
+            if (loadCounted)
             {
-                HandleRegistrationFailure(self, null);
+                CleanupFailedLoad(self, null);
             }
             ThrowLoadFailure(GetErrorMessage((ErrorHandle*)self), null);
         }
