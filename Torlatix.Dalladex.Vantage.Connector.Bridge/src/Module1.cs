@@ -423,22 +423,22 @@ internal partial class Module1
         // object size of 592 bytes; without it only DestroyToolInterface runs and the caller still owns the storage.
         if ((flags & 1u) != 0u)
         {
-            delete((void*)self, 592ul);
+            delete(self, 592ul);
         }
-        return (void*)self;
+        return self;
     }
 
     internal static unsafe void SetTool(msclr.ToolHolder* self, ITool newTool)
     {
         // Setting the same tool again is a no-op, so the current tool is not disposed while it is
         // still in use.
-        if ((object)GetTool((ToolGcHandle*)self) != (object)newTool)
+        if (GetTool((ToolGcHandle*)self) != newTool)
         {
-            if ((object)GetTool((ToolGcHandle*)self) != null)
+            if (GetTool((ToolGcHandle*)self) != null)
             {
                 // The previous tool is disposed before the handle is repointed, because after that
                 // nothing in this holder refers to it any more.
-                IDisposable disposable = (object)GetTool((ToolGcHandle*)self) as IDisposable;
+                IDisposable disposable = GetTool((ToolGcHandle*)self) as IDisposable;
                 if (disposable != null)
                 {
                     disposable.Dispose();
@@ -454,7 +454,7 @@ internal partial class Module1
     {
         nint pointer = new IntPtr(*(long*)self);
         GCHandle handle = (GCHandle)pointer;
-        handle.Target = (object)tool;
+        handle.Target = tool;
         return self;
     }
 
@@ -548,7 +548,7 @@ internal partial class Module1
     {
         // Assigning a list to itself is skipped, because ClearWideBlock would clear the source before CopyWideBlock
         // copies from it.
-        if ((nint)self != (nint)other)
+        if (self != other)
         {
             ClearWideBlock((std.WideBlock*)self);
             CopyWideBlock((std.WideBlock*)self, (std.WideBlock*)other);
@@ -657,7 +657,7 @@ internal partial class Module1
     {
         // KeepAlive on a boxed constant only places a managed call at this point; the cookie
         // itself is not used.
-        GC.KeepAlive((object)int.MaxValue);
+        GC.KeepAlive(int.MaxValue);
         return 0;
     }
 
@@ -878,7 +878,7 @@ internal partial class Module1
     {
         nint pointer = new IntPtr(*(long*)self);
         GCHandle handle = (GCHandle)pointer;
-        handle.Target = (object)message;
+        handle.Target = message;
         return self;
     }
 
@@ -898,7 +898,7 @@ internal partial class Module1
     {
         // The handle is allocated with a null target so that SetErrorMessage can later replace the
         // target without allocating again; FreeErrorHandle must free it exactly once.
-        IntPtr value = (IntPtr)GCHandle.Alloc((object)null);
+        IntPtr value = (IntPtr)GCHandle.Alloc(null);
         *(void**)self = value.ToPointer();
         return self;
     }
