@@ -1021,13 +1021,11 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe delegate*<void*> ResolveMethodPointer(delegate*<void*> methodToken)
     {
-        IntPtr functionPointer;
-        RuntimeMethodHandle methodHandle;
         ModuleHandle module = GetThisModuleHandle();
         // The method token is resolved against this module only, so tokens from another module
         // resolve to the wrong method or fail.
-        methodHandle = module.ResolveMethodHandle((int)(nint)methodToken);
-        functionPointer = methodHandle.GetFunctionPointer();
+        RuntimeMethodHandle methodHandle = module.ResolveMethodHandle((int)(nint)methodToken);
+        IntPtr functionPointer = methodHandle.GetFunctionPointer();
         return (delegate*<void*>)functionPointer.ToPointer();
     }
 }
