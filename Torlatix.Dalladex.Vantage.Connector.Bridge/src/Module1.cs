@@ -71,7 +71,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void delete(void* p0, ulong p1);
+    internal static extern unsafe void delete(void* block, ulong size);
 
     [DllImport("VCRUNTIME140.dll", EntryPoint = "__std_exception_copy", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
@@ -79,7 +79,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* @new(ulong p0);
+    internal static extern unsafe void* @new(ulong size);
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -197,7 +197,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void FreeMemory(void* p0);
+    internal static extern unsafe void FreeMemory(void* block);
 
     [DllImport("KERNEL32.dll", EntryPoint = "WideCharToMultiByte", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
