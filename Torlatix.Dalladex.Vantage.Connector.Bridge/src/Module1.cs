@@ -286,7 +286,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void ReleaseTypeInfo(std.bj._Bxty* self)
+    internal static unsafe void ReleaseStringBuffer(std._String_val._Bxty* self)
     {
     }
 

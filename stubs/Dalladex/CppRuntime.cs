@@ -61,7 +61,7 @@ namespace std
     internal unsafe struct ResourceHolderDs { internal ClrToolInterface* Tool; }
     internal struct _Container_base0 { }
 
-    internal struct bj
+    internal struct _String_val
     {
         internal struct _Bxty { }
     }
