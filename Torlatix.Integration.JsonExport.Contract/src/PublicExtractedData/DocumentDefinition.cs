@@ -99,16 +99,16 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		{
 			// Concept names may be empty, while field names may not. Both reject characters that
 			// are not valid in XML.
-			IsValidName(name);
+			CheckName(name);
 		}
 
 		public static void CheckFieldName(string name)
 		{
 			Code.NotNullNorEmpty(name, nameof(name));
-			IsValidName(name);
+			CheckName(name);
 		}
 
-		private static void IsValidName(string name)
+		private static void CheckName(string name)
 		{
 			Code.NotNull(name, nameof(name));
 			System.Xml.XmlConvert.VerifyXmlChars(name);
