@@ -226,8 +226,8 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
       hash.Add(Count);
       // Hashing in sorted order gives equal collections the same hash whatever their insertion
       // order.
-      foreach (var field in SortedList)
-        hash.Add(field);
+      foreach (var concept in SortedList)
+        hash.Add(concept);
       return hash.ToHashCode();
     }
 
