@@ -91,8 +91,8 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		/// <param name="repair">Repair invalid confirmation flags</param>
 		public void CheckValid(bool repair = false)
 		{
-			foreach (var flist in Fields)
-				flist.CheckValid(repair);
+			foreach (var fieldList in Fields)
+				fieldList.CheckValid(repair);
 
 			// Empty lists are removed only after every list has been checked and repaired.
 			if (repair)
@@ -154,21 +154,21 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 			// targetData.
 			targetData?.ExtractedObjects.Add(result);
 
-			foreach (var fl in Fields.SortedList)
+			foreach (var sourceFieldList in Fields.SortedList)
 			{
 				// Empty lists are not copied.
-				if (fl.Count == 0)
+				if (sourceFieldList.Count == 0)
 					continue;
 
 				// Looked up by id, so targetConcept must define the same field ids or this throws.
-				var fieldList = result.Fields.GetOrCreate(fl.ConceptField.Id);
+				var fieldList = result.Fields.GetOrCreate(sourceFieldList.ConceptField.Id);
 
-				foreach (var sourceField in fl)
+				foreach (var sourceField in sourceFieldList)
 					fieldList.Add(sourceField.Clone(result, targetData));
 			}
 
-			foreach (var a in Annotations)
-				result.Annotations.Add(a.Clone());
+			foreach (var annotation in Annotations)
+				result.Annotations.Add(annotation.Clone());
 			return result;
 		}
 	}
