@@ -358,15 +358,15 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 				return false;
 
 			var count = 0;
-			foreach (var fl in UnsortedList)
+			foreach (var fieldList in UnsortedList)
 			{
-				if (fl.Count == 0)
+				if (fieldList.Count == 0)
 					continue;
 
-				if (!other.TryGetValue(fl.ConceptField.Id, out var otherFL))
+				if (!other.TryGetValue(fieldList.ConceptField.Id, out var otherFieldList))
 					return false;
 
-				if (fl != otherFL)
+				if (fieldList != otherFieldList)
 					return false;
 
 				count++;
@@ -377,9 +377,9 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 			{
 				var otherCount = 0;
 
-				foreach (var otherFL in other.UnsortedList)
+				foreach (var otherFieldList in other.UnsortedList)
 				{
-					if (otherFL.Count == 0)
+					if (otherFieldList.Count == 0)
 						continue;
 
 					otherCount++;
@@ -399,10 +399,10 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 
 			// Uses sorted order so the hash does not depend on dictionary order. Empty lists are
 			// skipped, as in Equals.
-			foreach (var fl in SortedList)
+			foreach (var fieldList in SortedList)
 			{
-				if (fl.Count > 0)
-					hc.Add(fl);
+				if (fieldList.Count > 0)
+					hc.Add(fieldList);
 			}
 
 			return hc.ToHashCode();
@@ -426,8 +426,8 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		/// </summary>
 		internal void AddObjectValues(ExtractedObjectsCollection extractedObjectsCollections)
 		{
-			foreach (var fl in UnsortedList)
-				fl.AddObjectValues(extractedObjectsCollections);
+			foreach (var fieldList in UnsortedList)
+				fieldList.AddObjectValues(extractedObjectsCollections);
 		}
 
 		#endregion
