@@ -618,12 +618,12 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		/// <summary>
 		/// Registers this field's object value in the collection; a null value is skipped.
 		/// </summary>
-		internal void AddObjectValue(ExtractedObjectsCollection extractedObjectsCollections)
+		internal void AddObjectValue(ExtractedObjectsCollection extractedObjects)
 		{
 			var value = ObjectValue;
 			if (null != value)
 			{
-				extractedObjectsCollections.Add(value);
+				extractedObjects.Add(value);
 			}
 		}
 

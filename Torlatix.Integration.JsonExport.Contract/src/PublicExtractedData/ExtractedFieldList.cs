@@ -91,8 +91,8 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		/// <summary>
 		/// Copies to collection all values with object (self) type.
 		/// </summary>
-		/// <param name="extractedObjectsCollections"></param>
-		internal void AddObjectValues(ExtractedObjectsCollection extractedObjectsCollections)
+		/// <param name="extractedObjects"></param>
+		internal void AddObjectValues(ExtractedObjectsCollection extractedObjects)
 		{
 			// Only concept fields can hold object values; other types add nothing.
 			if (ConceptField.FieldType != FieldType.Concept)
@@ -101,7 +101,7 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 			}
 			foreach (var field in this)
 			{
-				field.AddObjectValue(extractedObjectsCollections);
+				field.AddObjectValue(extractedObjects);
 			}
 		}
 

@@ -424,10 +424,10 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		/// Called when the owning object is attached, to resolve object values in lists added while
 		/// it was detached.
 		/// </summary>
-		internal void AddObjectValues(ExtractedObjectsCollection extractedObjectsCollections)
+		internal void AddObjectValues(ExtractedObjectsCollection extractedObjects)
 		{
 			foreach (var fieldList in UnsortedList)
-				fieldList.AddObjectValues(extractedObjectsCollections);
+				fieldList.AddObjectValues(extractedObjects);
 		}
 
 		#endregion
