@@ -545,15 +545,15 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 					{
 						// A different concept field matches the constant by id, since its name
 						// there may differ.
-						var value1 = EnumValue;
-						if (value1 != null)
+						var sourceEnumValue = EnumValue;
+						if (sourceEnumValue != null)
 						{
-							var value2 = conceptField.FindEnumValueById(value1.Value.Id);
-							if (!value2.HasValue)
+							var targetEnumValue = conceptField.FindEnumValueById(sourceEnumValue.Value.Id);
+							if (!targetEnumValue.HasValue)
 							{
-								throw new InvalidOperationException(string.Format("Enum value {0} is not found in field {1}", value1.Value.Id, conceptField.Name));
+								throw new InvalidOperationException(string.Format("Enum value {0} is not found in field {1}", sourceEnumValue.Value.Id, conceptField.Name));
 							}
-							result.EnumValue = value2;
+							result.EnumValue = targetEnumValue;
 						}
 					}
 					break;
