@@ -289,11 +289,9 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 		/// </summary>
 		public void CheckValid()
 		{
-			var fieldType = FieldType;
-
 			// Every field must hold a value of its type. For an attached concept field, its object
 			// must also be attached to the same extracted data.
-			switch (fieldType)
+			switch (FieldType)
 			{
 				case FieldType.Boolean:
 					if (null == BooleanValue)
@@ -351,13 +349,12 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 				return false; // does not happen
 			}
 
-			var fieldType = FieldType;
 			if (FieldType != other.FieldType)
 			{
 				return false; // does not happen
 			}
 
-			switch (fieldType)
+			switch (FieldType)
 			{
 				// Object values compare by object id; null equals only null.
 				case FieldType.Concept:
@@ -437,8 +434,7 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 			switch (FieldType)
 			{
 				case FieldType.Concept:
-					var o = ObjectValue;
-					hash.Add(o?.Id);
+					hash.Add(ObjectValue?.Id);
 					break;
 
 				case FieldType.Boolean:
