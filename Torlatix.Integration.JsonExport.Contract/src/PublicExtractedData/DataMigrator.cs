@@ -443,9 +443,9 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 				else
 				{
 					// empty field
-					var concept = conceptField.GetImpliedValueConceptId();
-					Code.BugIf(concept == null, "Expected valid implied concept");
-					var nestedObjectValue = new ExtractedObject(TargetStructure.Concepts[concept.Value]);
+					var conceptId = conceptField.GetImpliedValueConceptId();
+					Code.BugIf(conceptId == null, "Expected valid implied concept");
+					var nestedObjectValue = new ExtractedObject(TargetStructure.Concepts[conceptId.Value]);
 					// The created object needs an id so it can be registered in the migration map
 					// and found again by later passes.
 					fieldList.Add(new ExtractedField(conceptField) {Id = nestedObjectValue.EnsureId(), ObjectValue = nestedObjectValue});
