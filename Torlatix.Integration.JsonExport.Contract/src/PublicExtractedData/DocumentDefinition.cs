@@ -72,8 +72,8 @@ namespace Torlatix.Integration.JsonExport.Contract.PublicExtractedData
 			{
 				if (!repair)
 					throw new InvalidOperationException("Data structure contains concepts not reachable from root");
-				foreach (var conceptsToRemove in orphanConcepts)
-					Concepts.Remove(conceptsToRemove);
+				foreach (var conceptToRemove in orphanConcepts)
+					Concepts.Remove(conceptToRemove);
 				Concepts.CheckValid(repair);
 			}
 		}
